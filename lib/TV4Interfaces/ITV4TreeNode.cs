@@ -46,6 +46,9 @@ namespace IXRIRIO.TV4Interfaces
     {
         /// <summary>Time of the last device access.</summary>
         DateTime lastDeviceTime { get; }
+
+        /// <summary>Lets the user edit the value of the parameter held by a_treeNode; true when it was changed.</summary>
+        bool edit(IBaseTreeNode a_treeNode);
     }
 
     /// <summary>
