@@ -198,7 +198,7 @@ namespace IXRIRIO.View4
 
         private void m_ctrlHomePageIxririoHyperlink_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(m_ctrlHomePageIxririoHyperlink.NavigateUri.ToString());
+            Process.Start(new ProcessStartInfo(m_ctrlHomePageIxririoHyperlink.NavigateUri.ToString()) { UseShellExecute = true });
         }
 
     }

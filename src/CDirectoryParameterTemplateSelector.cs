@@ -18,11 +18,11 @@ namespace IXRIRIO.View4 {
     public override DataTemplate SelectTemplate(object item, DependencyObject container) {
       CListViewEntry entry = item as CListViewEntry;
 
-      if(entry.treeNode.treeItemType == TTreeItemTypes.tyDirectory) {
+      if(entry.treeNode.treeItemType == TTreeItemTypes.TTI_DIRECTORY) {
         return directoryTemplate;
       }
 
-      if(entry.treeNode.treeItemType == TTreeItemTypes.tySeparator) {
+      if(entry.treeNode.treeItemType == TTreeItemTypes.TTI_SEPARATOR) {
         return separatorTemplate;
       }
       return parameterTemplate;

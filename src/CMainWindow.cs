@@ -832,7 +832,7 @@ namespace IXRIRIO.View4 {
                     if (CProgramm.database.currentMenuTable.isVisible(nCount)) {
                         ImageSource entryImage = null;
                         if ((this.m_MENU_rm == null)) {
-                            this.m_MENU_rm = new CWPFLanguageResourceManager((CProgramm.database.moduleName + "_Menu.xml"));
+                            this.m_MENU_rm = new CWPFLanguageResourceManager(Path.Combine(CSettingsManager.getModuleDirectory(CProgramm.database.moduleFullKey, true), CProgramm.database.moduleName + "_Menu.xml"));
                             this.m_MENU_rm.setLanguage(CGUIResourceManager.language);
                         }
                         if (!CProgramm.database.currentMenuTable.isSeparator(nCount)) {
@@ -1980,7 +1980,7 @@ namespace IXRIRIO.View4 {
 		private void HelpMenuItem_Click(object sender, RoutedEventArgs e) {
 			String pathOrURL = ((CHelpEntry)(((MenuItem)(sender)).Tag)).pathOrUrl;
 			try {
-				global::System.Diagnostics.Process.Start(pathOrURL);
+				global::System.Diagnostics.Process.Start(new ProcessStartInfo(pathOrURL) { UseShellExecute = true });
 			}
 			catch (Exception ex) {
 				CMessageBox.Show(ex.Message, CProgramm.database.applicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -2136,8 +2136,8 @@ namespace IXRIRIO.View4 {
 							, new string[] {
 								getString("strReloadXML"),
 								getString("strNotReloadXML")}, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, "strReloadXMLFile");
-				// Any answer other than Button2 leaves the program as it is.
-				if ((ret != MessageBoxResultEx.Button2)) {
+				// Any answer other than Button1 (reload) leaves the program as it is.
+				if ((ret != MessageBoxResultEx.Button1)) {
 					return;
 				}
 				// The current data is saved to a temporary file, and a new instance is started on
@@ -2259,23 +2259,23 @@ namespace IXRIRIO.View4 {
 			int subDirCount = 0;
 			int totalCount = 0;
 			foreach (IBaseTreeNode node in a_nodes) {
-				if ((node.treeItemType == TTreeItemTypes.directory)) {
+				if ((node.treeItemType == TTreeItemTypes.TTI_DIRECTORY)) {
 					subDirCount++;
 					// Directories add their full recursive contents to totalCount. Parameters add
 					// nothing to it.
 					totalCount += (node as ITV4DirectoryTreeNode).getAllTreeNodesInDirectory(true).Count;
 				}
-				if ((node.treeItemType == TTreeItemTypes.parameter)) {
+				if ((node.treeItemType == TTreeItemTypes.TTI_PARAMETER)) {
 					parameterCount++;
 				}
 				CListViewEntry entry = new CListViewEntry();
 				entry.treeNode = node;
 				entry.listView = this.m_ctrlParameterListView;
 				ImageSource entryImage = null;
-				if ((node.treeItemType == TTreeItemTypes.parameter)) {
+				if ((node.treeItemType == TTreeItemTypes.TTI_PARAMETER)) {
 					entryImage = entry.parameterImage;
 				}
-				if ((node.treeItemType == TTreeItemTypes.directory)) {
+				if ((node.treeItemType == TTreeItemTypes.TTI_DIRECTORY)) {
 					entryImage = entry.directoryImage;
 				}
 				Image entryControl = new Image {

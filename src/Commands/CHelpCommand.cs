@@ -72,7 +72,7 @@ namespace IXRIRIO.View4.Commands
             try
             {
                 // Opens the file with its associated program. Errors are shown in a message box.
-                Process.Start(Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), CGUIResourceManager.resourceManager.getString(m_strHelpFileString)));
+                Process.Start(new ProcessStartInfo(Path.Combine(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), CGUIResourceManager.resourceManager.getString(m_strHelpFileString))) { UseShellExecute = true });
             }
             catch (Exception exc)
             {

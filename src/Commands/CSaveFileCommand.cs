@@ -55,15 +55,15 @@ namespace IXRIRIO.View4.Commands
             }
             catch (UnauthorizedAccessException e)
             {
-                CMessageBox.Show(e.Message, CProgramm.database.applicationTitle, CommonWPFControls.MessageBoxButtons.OK, CommonWPFControls.MessageBoxIcon.ERROR);
+                CMessageBox.Show(e.Message, CProgramm.database.applicationTitle, CommonWPFControls.MessageBoxButtons.OK, CommonWPFControls.MessageBoxIcon.Error);
             }
             catch (SecurityException e)
             {
-                CMessageBox.Show(e.Message, CProgramm.database.applicationTitle, CommonWPFControls.MessageBoxButtons.OK, CommonWPFControls.MessageBoxIcon.ERROR);
+                CMessageBox.Show(e.Message, CProgramm.database.applicationTitle, CommonWPFControls.MessageBoxButtons.OK, CommonWPFControls.MessageBoxIcon.Error);
             }
             catch (IOException e)
             {
-                CMessageBox.Show(e.Message, CProgramm.database.applicationTitle, CommonWPFControls.MessageBoxButtons.OK, CommonWPFControls.MessageBoxIcon.ERROR);
+                CMessageBox.Show(e.Message, CProgramm.database.applicationTitle, CommonWPFControls.MessageBoxButtons.OK, CommonWPFControls.MessageBoxIcon.Error);
             }
             catch (Exception e)
             {

@@ -50,7 +50,7 @@ namespace IXRIRIO.View4.Commands
             }
             catch (Exception e)
             {
-                CMessageBox.Show(e.Message, CProgramm.database.applicationTitle, CommonWPFControls.MessageBoxButtons.OK, CommonWPFControls.MessageBoxIcon.ERROR);
+                CMessageBox.Show(e.Message, CProgramm.database.applicationTitle, CommonWPFControls.MessageBoxButtons.OK, CommonWPFControls.MessageBoxIcon.Error);
             }
         }
 
