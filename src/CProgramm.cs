@@ -172,7 +172,10 @@ namespace IXRIRIO.View4
                 }
                 if (a_parser.deleteLoadedFile)
                 {
+                    // The loaded copy is gone: the data has no file and is not saved yet.
                     File.Delete(strFile);
+                    tmpManager.setFileName(null);
+                    tmpManager.setModified();
                 }
             }
             if (a_parser.invisible)

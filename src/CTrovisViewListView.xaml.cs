@@ -72,7 +72,7 @@ namespace IXRIRIO.View4
             m_ctrlValueColumn.Header = CGUIResourceManager.resourceManager.getString("strListColumnValue");
             m_ctrlUnitColumn.Header = CGUIResourceManager.resourceManager.getString("strListColumnUnit");
             m_ctrlSourceColumn.Header = CGUIResourceManager.resourceManager.getString("strListColumnSource");
-            refresh(this, EventArgs.Empty);
+            rebuild(this, EventArgs.Empty);
         }
 
         /// <summary>

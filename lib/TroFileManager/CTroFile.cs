@@ -105,7 +105,7 @@ namespace IXRIRIO.TroFileManager
             XElement tmpRoot;
             try
             {
-                tmpRoot = XElement.Load(a_strPath);
+                tmpRoot = XElement.Load(a_strPath, LoadOptions.PreserveWhitespace);
             }
             catch (XmlException e)
             {

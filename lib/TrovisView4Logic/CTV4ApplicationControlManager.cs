@@ -119,12 +119,14 @@ namespace IXRIRIO.TrovisView4Logic
                 if (m_database != null)
                 {
                     hookParameters(m_database.currentTreeTable, false);
+                    m_database.userLevelChangedEvent -= new EventHandler(database_userLevelChangedEvent);
                 }
                 m_database = value;
                 communicationManager.database = value;
                 if (value != null)
                 {
                     hookParameters(value.currentTreeTable, true);
+                    value.userLevelChangedEvent += new EventHandler(database_userLevelChangedEvent);
                 }
             }
         }
@@ -244,6 +246,22 @@ namespace IXRIRIO.TrovisView4Logic
             return true;
         }
 
+        /// <summary>
+        /// A directory hidden at the new user level is left for its nearest visible parent.
+        /// </summary>
+        private void database_userLevelChangedEvent(object sender, EventArgs e)
+        {
+            ITV4DirectoryTreeNode tmpDirectory = currentDirectory;
+            while (tmpDirectory != null && !tmpDirectory.isItemVisible)
+            {
+                tmpDirectory = tmpDirectory.parentTreeNode;
+            }
+            if (tmpDirectory != null && tmpDirectory != currentDirectory)
+            {
+                openDirectory(tmpDirectory);
+            }
+        }
+
         /// <summary>Raises the queued and pending events on the window's thread.</summary>
         public void fireEvents()
         {
@@ -337,11 +355,15 @@ namespace IXRIRIO.TrovisView4Logic
             }
             MessageBoxResultEx tmpResult = CMessageBox.Show(CWPFCommonLanguages.rm.getString("strSaveChanges"), CWPFCommonLanguages.rm.getString("strSaveChangesDesc"),
                 m_database.applicationTitle, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
-            if (tmpResult == MessageBoxResultEx.Yes)
+            try
             {
-                return saveFile(m_database.currentTreeTable.rootNode);
+                return tmpResult == MessageBoxResultEx.Yes ? saveFile(m_database.currentTreeTable.rootNode) : tmpResult == MessageBoxResultEx.No;
             }
-            return tmpResult == MessageBoxResultEx.No;
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is System.Security.SecurityException)
+            {
+                CMessageBox.Show(e.Message, m_database.applicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
         }
 
         /// <summary>Starts a new project through newFileCallback.</summary>
@@ -563,7 +585,8 @@ namespace IXRIRIO.TrovisView4Logic
             communicationManager.beginShowAddressingDialog(a_callback, a_tag);
         }
 
-        internal void setFileName(string a_strFileName)
+        /// <summary>Names the project (null: unnamed) and raises fileNameChangedEvent.</summary>
+        public void setFileName(string a_strFileName)
         {
             fileName = a_strFileName;
             queueEvent(() => raise(fileNameChangedEvent));

@@ -147,7 +147,8 @@ namespace IXRIRIO.TrovisView4Logic
         /// <param name="a_bNoProgress">True: no progress display (live writes while editing).</param>
         public void beginWriteTreeNodes(IBaseTreeNode[] a_nodes, bool a_bOption1, bool a_bOption2, bool a_bOption3, bool a_bNoProgress, asyncCommunicationDelegate a_callback, bool a_bOption4, object a_tag)
         {
-            enqueue(() => runCommand(false, () => parametersOf(a_nodes, n => n.isItemWriteable), null, !a_bNoProgress, a_callback, a_tag));
+            Dictionary<CBaseParameter, string> tmpValues = parametersOf(a_nodes, n => n.isItemWriteable).ToDictionary(p => p, p => p.getInvariantValue());
+            enqueue(() => runCommand(false, () => tmpValues.Keys, null, !a_bNoProgress, a_callback, a_tag, tmpValues));
         }
 
         /// <summary>Starts reading the visible readable parameters about every second.</summary>
@@ -222,13 +223,25 @@ namespace IXRIRIO.TrovisView4Logic
         {
             CBaseParameter tmpAddress = hasAddressingDialog ? database.currentMainTable.address : null;
             string strOldBus = bus;
+            TParameterDataSource tmpOldSource = tmpAddress == null ? TParameterDataSource.PARAMETER_DATA_NONE : tmpAddress.parameterSource;
             if (tmpAddress == null || !onUi(() => CCommunicationDialogs.showAddressingDialog(tmpAddress, addressingDialogName)))
             {
                 finish(a_callback, false, tmpAddress != null, a_tag);
                 return;
             }
             bool bOnDevice = tmpAddress.deviceAddress >= 0 && tmpAddress.writeFlag;
-            enqueue(() => runCommand(false, () => bOnDevice ? new[] { tmpAddress } : new CBaseParameter[0], strOldBus, false, a_callback, a_tag));
+            asyncCommunicationDelegate tmpDone = (bOk, bConverted, bByUser, bByOther, tag) =>
+            {
+                if (!bOk)
+                {
+                    tmpAddress.setInvariantValue(strOldBus, tmpOldSource);
+                }
+                if (a_callback != null)
+                {
+                    a_callback(bOk, bConverted, bByUser, bByOther, tag);
+                }
+            };
+            enqueue(() => runCommand(false, () => bOnDevice ? new[] { tmpAddress } : new CBaseParameter[0], strOldBus, false, tmpDone, a_tag));
         }
 
         /// <summary>Aborts the running command.</summary>
@@ -297,7 +310,7 @@ namespace IXRIRIO.TrovisView4Logic
             }
         }
 
-        private void runCommand(bool a_bRead, Func<IEnumerable<CBaseParameter>> a_parameters, string a_strBus, bool a_bProgress, asyncCommunicationDelegate a_callback, object a_tag)
+        private void runCommand(bool a_bRead, Func<IEnumerable<CBaseParameter>> a_parameters, string a_strBus, bool a_bProgress, asyncCommunicationDelegate a_callback, object a_tag, Dictionary<CBaseParameter, string> a_values = null)
         {
             m_bAbort = m_bShutDown;
             m_bBusy = true;
@@ -316,7 +329,7 @@ namespace IXRIRIO.TrovisView4Logic
                 for (int i = 0; i < tmpList.Count && !m_bAbort; i++)
                 {
                     progress(a_bProgress, i * 100 / tmpList.Count, strAction, !bOk);
-                    bOk &= transfer(tmpList[i], a_bRead, a_strBus ?? bus);
+                    bOk &= transfer(tmpList[i], a_bRead, a_strBus ?? bus, a_values == null ? tmpList[i].getInvariantValue() : a_values[tmpList[i]]);
                 }
                 progress(a_bProgress, 100, strAction, !bOk);
             }
@@ -353,7 +366,7 @@ namespace IXRIRIO.TrovisView4Logic
                         {
                             return;
                         }
-                        bError |= !transfer(tmpPar, true, bus);
+                        bError |= !transfer(tmpPar, true, bus, null);
                     }
                 }
                 catch (IOException)
@@ -380,7 +393,7 @@ namespace IXRIRIO.TrovisView4Logic
             updateDeviceOpen();
         }
 
-        private bool transfer(CBaseParameter a_parameter, bool a_bRead, string a_strBus)
+        private bool transfer(CBaseParameter a_parameter, bool a_bRead, string a_strBus, string a_strValue)
         {
             CSdcTable tmpProtocol = currentProtocol;
             string strPort = tmpProtocol == null ? "" : tmpProtocol.port;
@@ -389,7 +402,7 @@ namespace IXRIRIO.TrovisView4Logic
                 CServerConnection tmpConnection = m_connection ?? connect();
                 if (!a_bRead)
                 {
-                    tmpConnection.write(strPort, a_strBus, a_parameter.deviceAddress, a_parameter.getInvariantValue());
+                    tmpConnection.write(strPort, a_strBus, a_parameter.deviceAddress, a_strValue);
                 }
                 else
                 {
@@ -432,8 +445,8 @@ namespace IXRIRIO.TrovisView4Logic
 
         private static IEnumerable<CBaseParameter> parametersOf(IEnumerable<IBaseTreeNode> a_nodes, Func<IBaseTreeNode, bool> a_filter)
         {
-            return a_nodes.SelectMany(n => n is IBaseDirectoryTreeNode ? ((IBaseDirectoryTreeNode)n).getAllTreeNodesInDirectory(true) : new[] { n })
-                .Where(a_filter).Select(n => n.treeItemParameter).OfType<CBaseParameter>().Distinct();
+            return a_nodes.Where(a_filter).SelectMany(n => n is IBaseDirectoryTreeNode ? parametersOf(((IBaseDirectoryTreeNode)n).getAllTreeNodesInDirectory(false), a_filter)
+                : new[] { n.treeItemParameter }.OfType<CBaseParameter>()).Distinct();
         }
 
         private void progress(bool a_bProgress, int a_nProgress, string a_strAction, bool a_bError)

@@ -2,7 +2,8 @@
 // "READ port bus address" -> "OK value", "WRITE port bus address value" -> "OK", else "ERR text"
 // (port, bus, value percent-encoded). One device per port and bus address keeps the values as written
 // ("0" if never written). Usage: CommServer <tcp port> [<module xml>]; with the module XML only the
-// addresses of its Node rows exist.
+// addresses of its Node rows exist, and its bus address parameter (Main addressParameterId) reads as
+// the device's bus address until written; writing another one moves the device there.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,15 +24,20 @@ namespace IXRIRIO.CommServer
         private readonly HashSet<int> m_addresses;
         private readonly Dictionary<string, string> m_values = new Dictionary<string, string>();
         private readonly List<TcpClient> m_clients = new List<TcpClient>();
+        private readonly string m_strBusAddress;
 
         /// <summary>Starts listening on 127.0.0.1; port 0 takes a free port. Without module XML every address exists.</summary>
         public CCommServer(int a_nPort, string a_strModuleXml)
         {
             if (a_strModuleXml != null)
             {
-                m_addresses = new HashSet<int>(XDocument.Load(a_strModuleXml).Root.Elements().Where(e => e.Name.LocalName == "Node")
+                XElement[] tmpRows = XDocument.Load(a_strModuleXml).Root.Elements().ToArray();
+                m_addresses = new HashSet<int>(tmpRows.Where(e => e.Name.LocalName == "Node")
                     .Select(e => e.Elements().Where(c => c.Name.LocalName == "address").Select(c => c.Value.Trim()).FirstOrDefault())
                     .Where(s => !string.IsNullOrEmpty(s)).Select(s => int.Parse(s, CultureInfo.InvariantCulture)));
+                string strId = tmpRows.Where(e => e.Name.LocalName == "Main").Select(e => ((string)e.Element("addressParameterId") ?? "").Trim()).FirstOrDefault();
+                m_strBusAddress = tmpRows.Where(e => e.Name.LocalName == "Node" && ((string)e.Element("id") ?? "").Trim() == strId)
+                    .Select(e => ((string)e.Element("address") ?? "").Trim()).FirstOrDefault();
             }
             m_listener = new TcpListener(IPAddress.Loopback, a_nPort);
             m_listener.Start();
@@ -72,11 +78,18 @@ namespace IXRIRIO.CommServer
             lock (m_values)
             {
                 string strValue;
+                bool bBusAddress = nAddress.ToString(CultureInfo.InvariantCulture) == m_strBusAddress;
                 if (bRead)
                 {
-                    return "OK " + (m_values.TryGetValue(strKey, out strValue) ? strValue : "0");
+                    return "OK " + (m_values.TryGetValue(strKey, out strValue) ? strValue : bBusAddress ? tmpFields[2] : "0");
                 }
                 m_values[strKey] = tmpFields[4];
+                string strDevice = tmpFields[1] + " " + tmpFields[2] + " ";
+                foreach (string strOld in m_values.Keys.Where(k => bBusAddress && tmpFields[4] != tmpFields[2] && k.StartsWith(strDevice, StringComparison.Ordinal)).ToList())
+                {
+                    m_values[tmpFields[1] + " " + tmpFields[4] + " " + strOld.Substring(strDevice.Length)] = m_values[strOld];
+                    m_values.Remove(strOld);
+                }
                 return "OK";
             }
         }

@@ -281,7 +281,9 @@ public class WindowGroup : Control
         m_floatRect = floatRect;
         m_floatWindow.Content = null;
         m_floatWindow = null;
+        m_bFloating = false;
         Windows.ToList().ForEach(w => w.Close());
+        m_bFloating = true;
     }
 
     /// <summary>Leaves the floating state: closes the floating window without closing the windows.</summary>
