@@ -25,6 +25,7 @@ namespace IXRIRIO.View4
         private List<IAddOnListViewColumn> m_addOnColumns = new List<IAddOnListViewColumn>();
         private DispatcherTimer m_busyTimer;
         private int m_nFixedColumns;
+        private Point? m_dragStart;
 
         /// <summary>
         /// Raised when the list shows a new directory.
@@ -198,6 +199,32 @@ namespace IXRIRIO.View4
             {
                 openEntry(SelectedItem as CListViewEntry);
                 e.Handled = true;
+            }
+        }
+
+        private void listView_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            m_dragStart = ItemsControl.ContainerFromElement(this, (DependencyObject)e.OriginalSource) is ListViewItem ? e.GetPosition(this) : (Point?)null;
+        }
+
+        /// <summary>
+        /// Dragging selected rows starts a drag of their nodes through the manager.
+        /// </summary>
+        private void listView_PreviewMouseMove(object sender, MouseEventArgs e)
+        {
+            if (m_dragStart == null || e.LeftButton != MouseButtonState.Pressed)
+            {
+                return;
+            }
+            Vector tmpMove = e.GetPosition(this) - m_dragStart.Value;
+            if (Math.Abs(tmpMove.X) > SystemParameters.MinimumHorizontalDragDistance || Math.Abs(tmpMove.Y) > SystemParameters.MinimumVerticalDragDistance)
+            {
+                m_dragStart = null;
+                List<IBaseTreeNode> tmpNodes = SelectedItems.Cast<CListViewEntry>().Select(x => x.treeNode).ToList();
+                if (tmpNodes.Count > 0)
+                {
+                    CTV4ApplicationControlManager.applicationControlManager.doDragNDrop(this, tmpNodes, TDragOperation.Copy);
+                }
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -8,6 +9,7 @@ using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.TroFileManager;
+using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
 
 namespace IXRIRIO.TrovisView4Logic
@@ -127,6 +129,7 @@ namespace IXRIRIO.TrovisView4Logic
                 {
                     hookParameters(value.currentTreeTable, true);
                     value.userLevelChangedEvent += new EventHandler(database_userLevelChangedEvent);
+                    loadAddOns();
                 }
             }
         }
@@ -221,6 +224,88 @@ namespace IXRIRIO.TrovisView4Logic
             lock (m_lock)
             {
                 m_commands[a_strName] = a_command;
+            }
+        }
+
+        /// <summary>Runs a registered command; false when none has that name.</summary>
+        public bool executeCommand(string a_strName)
+        {
+            Delegate tmpCommand;
+            lock (m_lock)
+            {
+                m_commands.TryGetValue(a_strName, out tmpCommand);
+            }
+            if (tmpCommand == null)
+            {
+                return false;
+            }
+            tmpCommand.DynamicInvoke();
+            return true;
+        }
+
+        /// <summary>Prints an element through printFrameworkElementCallback.</summary>
+        public void printFrameworkElement(FrameworkElement a_element)
+        {
+            if (printFrameworkElementCallback != null)
+            {
+                printFrameworkElementCallback(a_element);
+            }
+        }
+
+        /// <summary>The screen rectangle (a boxed Rect) of a named GUI element; null when no window knows the name.</summary>
+        public object getGUIElementRect(string a_strGUIElementName)
+        {
+            return getGUIElementRectCallback == null ? null : getGUIElementRectCallback(a_strGUIElementName);
+        }
+
+        /// <summary>Has the named GUI elements highlighted; an empty list clears the highlights.</summary>
+        public void flashGUIElements(IList<string> a_elements)
+        {
+            CFlashGUIElementsEventArgs tmpArgs = new CFlashGUIElementsEventArgs(a_elements);
+            queueEvent(() =>
+            {
+                if (flashGUIElementsEvent != null)
+                {
+                    flashGUIElementsEvent(this, tmpArgs);
+                }
+            });
+            fireEvents();
+        }
+
+        /// <summary>Starts a drag of tree nodes from a source element through doDragNDropCallback.</summary>
+        public void doDragNDrop(object a_source, IList<IBaseTreeNode> a_nodes, TDragOperation a_operation)
+        {
+            if (doDragNDropCallback != null)
+            {
+                doDragNDropCallback(a_source, a_nodes, a_operation);
+            }
+        }
+
+        /// <summary>
+        /// Loads the add-ons the module names (table AddOn: assembly in the program folder, user
+        /// levels and versions it shows in, empty for all).
+        /// </summary>
+        private void loadAddOns()
+        {
+            CTurboDataTable tmpTable = m_database.getModuleTable("AddOn");
+            for (int i = 0; tmpTable != null && i < tmpTable.rowCount; i++)
+            {
+                System.Reflection.Assembly tmpAssembly = System.Reflection.Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, tmpTable.getItem("assembly", i)));
+                foreach (Type tmpType in tmpAssembly.GetExportedTypes().Where(t => typeof(ITV4AddOn).IsAssignableFrom(t) && !t.IsAbstract))
+                {
+                    ITV4AddOn tmpAddOn = (ITV4AddOn)Activator.CreateInstance(tmpType);
+                    addOns.Add(tmpAddOn);
+                    addFilter(addOnUserLevelFilterDict, tmpAddOn, tmpTable.getItem("levels", i));
+                    addFilter(addOnVersionFilterDict, tmpAddOn, tmpTable.getItem("versions", i));
+                }
+            }
+        }
+
+        private static void addFilter(Dictionary<ITV4AddOn, List<int>> a_filter, ITV4AddOn a_addOn, string a_strList)
+        {
+            if (a_strList.Trim() != "")
+            {
+                a_filter[a_addOn] = a_strList.Split(';').Select(s => int.Parse(s.Trim(), CultureInfo.InvariantCulture)).ToList();
             }
         }
 
