@@ -38,14 +38,7 @@ namespace IXRIRIO.BaseResourceManager
                 CTurboDataTable tmpTable = tmpDataSet.getTable(TABLE_NAME);
                 if (tmpTable != null)
                 {
-                    foreach (CultureInfo tmpCulture in CultureInfo.GetCultures(CultureTypes.NeutralCultures))
-                    {
-                        string strIso = tmpCulture.ThreeLetterISOLanguageName;
-                        if (tmpTable.containsColumn(strIso) && !m_languages.Contains(strIso))
-                        {
-                            m_languages.Add(strIso);
-                        }
-                    }
+                    m_languages.AddRange(tmpTable.getLanguageColumns(""));
                     for (int i = 0; i < tmpTable.rowCount; i++)
                     {
                         Dictionary<string, string> dictTexts = new Dictionary<string, string>();

@@ -18,7 +18,6 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// </summary>
     public abstract class CBaseDatabase
     {
-        private static string[] m_isoCodes;
         private CTurboDataSet m_data;
         private Dictionary<string, string> m_titles;
         private List<string> m_languages = new List<string>();
@@ -209,11 +208,7 @@ namespace IXRIRIO.CoreDatabaseLogic
             {
                 throw new InvalidDataException("The module key '" + moduleFullKey + "' is not of the form Family\\Module.");
             }
-            if (m_isoCodes == null)
-            {
-                m_isoCodes = CultureInfo.GetCultures(CultureTypes.NeutralCultures).Select(c => c.ThreeLetterISOLanguageName).Where(s => s.Length == 3).Distinct().ToArray();
-            }
-            m_languages = m_isoCodes.Where(s => tmpModule.containsColumn("title_" + s)).ToList();
+            m_languages = tmpModule.getLanguageColumns("title_").ToList();
             defaultLanguage = tmpModule.getItem("defaultLanguage", 0);
             if (!m_languages.Contains(defaultLanguage) && m_languages.Count > 0)
             {

@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.Globalization;
+using System.Linq;
 using System.Xml;
 
 namespace IXRIRIO.TurboDataSet
@@ -46,6 +48,7 @@ namespace IXRIRIO.TurboDataSet
     /// </summary>
     public class CTurboDataTable
     {
+        private static string[] m_isoCodes;
         private DataTable m_table;
 
         internal CTurboDataTable(DataTable a_table)
@@ -56,6 +59,18 @@ namespace IXRIRIO.TurboDataSet
         public bool containsColumn(string a_strColumn)
         {
             return m_table.Columns.Contains(a_strColumn);
+        }
+
+        /// <summary>
+        /// The three-letter ISO language codes for which the table has a column named prefix + code.
+        /// </summary>
+        public string[] getLanguageColumns(string a_strPrefix)
+        {
+            if (m_isoCodes == null)
+            {
+                m_isoCodes = CultureInfo.GetCultures(CultureTypes.NeutralCultures).Select(c => c.ThreeLetterISOLanguageName).Where(s => s.Length == 3).Distinct().ToArray();
+            }
+            return m_isoCodes.Where(s => containsColumn(a_strPrefix + s)).ToArray();
         }
 
         public int rowCount

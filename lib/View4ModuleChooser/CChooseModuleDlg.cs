@@ -132,14 +132,7 @@ namespace IXRIRIO.View4ModuleChooser
             tmpData.readXml(Path.Combine(CSettingsManager.getModuleDirectory(a_strKey, true), CSettingsManager.getModuleDatabaseName(a_strKey) + ".xml"));
             CTurboDataTable tmpModule = tmpData.getTable("Module");
             CEntry tmpEntry = new CEntry { m_strKey = a_strKey, m_strText = a_strKey };
-            foreach (CultureInfo tmpCulture in CultureInfo.GetCultures(CultureTypes.NeutralCultures))
-            {
-                string strIso = tmpCulture.ThreeLetterISOLanguageName;
-                if (tmpModule.containsColumn("title_" + strIso) && !tmpEntry.m_languages.Contains(strIso))
-                {
-                    tmpEntry.m_languages.Add(strIso);
-                }
-            }
+            tmpEntry.m_languages.AddRange(tmpModule.getLanguageColumns("title_"));
             string strLanguage = tmpEntry.m_languages.Contains(CWPFCommonLanguages.rm.getLanguage()) ? CWPFCommonLanguages.rm.getLanguage() : tmpModule.getItem("defaultLanguage", 0);
             string strFamily = a_strKey.Substring(0, a_strKey.IndexOf('\\'));
             tmpEntry.m_strText = CSettingsManager.getTranslatedFamilyName(strFamily, strLanguage) + " - " + tmpModule.getItem("title_" + strLanguage, 0);
