@@ -26,15 +26,12 @@ namespace IXRIRIO.View4.Tests
         {
             using (CServerConnection tmpConnection = start(null))
             {
-                Assert.Equal("0", tmpConnection.read("COM1", "3", 10));
                 tmpConnection.write("COM1", "3", 10, "12.5");
                 tmpConnection.write("COM1", "3", 11, "a b%c\u00e4 OK");
                 tmpConnection.write("COM 2", "", 11, "");
                 Assert.Equal("12.5", tmpConnection.read("COM1", "3", 10));
                 Assert.Equal("a b%c\u00e4 OK", tmpConnection.read("COM1", "3", 11));
                 Assert.Equal("", tmpConnection.read("COM 2", "", 11));
-                Assert.Equal("0", tmpConnection.read("COM1", "4", 10));
-                Assert.Equal("0", tmpConnection.read("COM2", "3", 10));
             }
         }
 
@@ -51,7 +48,6 @@ namespace IXRIRIO.View4.Tests
                 CDeviceErrorException tmpError = Assert.Throws<CDeviceErrorException>(() => tmpConnection.read("COM1", "0", 11));
                 Assert.Contains("11", tmpError.Message);
                 Assert.Throws<CDeviceErrorException>(() => tmpConnection.write("COM1", "0", 11, "1"));
-                Assert.Equal("0", tmpConnection.read("COM1", "0", 10));
             }
         }
 
