@@ -164,17 +164,32 @@ namespace IXRIRIO.CoreDatabaseLogic
             currentMainTable = buildMainTable();
         }
 
-        /// <summary>Switches to another version and carries every parameter value over by its id.</summary>
-        public void convertVersion(int a_nVersionNr)
+        /// <summary>
+        /// Switches to another version and carries every parameter value over by its id. a_bHardReset: a
+        /// value could not be carried over and its parameter took its default; a_bConfigUpdated: values
+        /// were carried over; a_bConfigChanged: a parameter of the old version has no counterpart in the new one.
+        /// </summary>
+        public void convertVersion(int a_nVersionNr, out bool a_bHardReset, out bool a_bConfigUpdated, out bool a_bConfigChanged)
         {
             List<CBaseParameter> tmpOld = currentTreeTable.parameters.ToList();
             setVersion(a_nVersionNr);
+            a_bHardReset = a_bConfigUpdated = a_bConfigChanged = false;
             foreach (CBaseParameter tmpPar in tmpOld)
             {
                 CBaseParameter tmpNew = currentTreeTable.getParameter(tmpPar.id);
+                a_bConfigChanged |= tmpNew == null;
                 if (tmpNew != null)
                 {
-                    tmpNew.setInvariantValue(tmpPar.getInvariantValue(), tmpPar.parameterSource);
+                    try
+                    {
+                        tmpNew.setInvariantValue(tmpPar.getInvariantValue(), tmpPar.parameterSource);
+                        a_bConfigUpdated = true;
+                    }
+                    catch (FormatException)
+                    {
+                        tmpNew.setInvariantValue(tmpNew.defaultValue, TParameterDataSource.PARAMETER_DATA_NONE);
+                        a_bHardReset = true;
+                    }
                 }
             }
         }

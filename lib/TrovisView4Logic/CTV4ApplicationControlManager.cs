@@ -572,37 +572,13 @@ namespace IXRIRIO.TrovisView4Logic
             fireEvents();
         }
 
-        /// <summary>
-        /// Converts the data to another version. a_bHardReset: a value could not be carried over and
-        /// its parameter took its default; a_bConfigUpdated: values were carried over;
-        /// a_bConfigChanged: a parameter of the old version has no counterpart in the new one.
-        /// </summary>
+        /// <summary>Converts the data to another version through the database's convertVersion, which gives the flags.</summary>
         public void convertVersion(int a_nVersionNr, out bool a_bHardReset, out bool a_bConfigUpdated, out bool a_bConfigChanged)
         {
-            List<CBaseParameter> lstOld = m_database.currentTreeTable.parameters.ToList();
             bool bReset = false, bUpdated = false, bChanged = false;
             switchVersion(() =>
             {
-                m_database.setVersion(a_nVersionNr);
-                foreach (CBaseParameter tmpOld in lstOld)
-                {
-                    CBaseParameter tmpNew = m_database.currentTreeTable.getParameter(tmpOld.id);
-                    if (tmpNew == null)
-                    {
-                        bChanged = true;
-                        continue;
-                    }
-                    try
-                    {
-                        tmpNew.setInvariantValue(tmpOld.getInvariantValue(), tmpOld.parameterSource);
-                        bUpdated = true;
-                    }
-                    catch (FormatException)
-                    {
-                        tmpNew.setInvariantValue(tmpNew.defaultValue, TParameterDataSource.PARAMETER_DATA_NONE);
-                        bReset = true;
-                    }
-                }
+                m_database.convertVersion(a_nVersionNr, out bReset, out bUpdated, out bChanged);
                 setModified();
             });
             a_bHardReset = bReset;

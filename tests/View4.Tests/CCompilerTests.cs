@@ -88,11 +88,13 @@ namespace IXRIRIO.View4.Tests
             Assert.True(tmpDb.versionTable.isVersionCompatible(0));
             Assert.All(new[] { 0, 1, 2 }.Select(tmpDb.currentMainTable.getIconFilename).Concat(new[] { "CloseValve.png", "OpenValve.png" }), s => Assert.True(File.Exists(Path.Combine(SAMPLE, s))));
 
-            tmpDb.convertVersion(1);
+            bool bReset, bUpdated, bChanged;
+            tmpDb.convertVersion(1, out bReset, out bUpdated, out bChanged);
             Assert.Null(tmpDb.currentTreeTable.getNode(15));
             Assert.Equal("50.0", tmpDb.currentTreeTable.getParameter(3).getProcessed());
             Assert.True(tmpDb.versionTable.isVersionCompatible(1));
-            tmpDb.convertVersion(2);
+            tmpDb.convertVersion(2, out bReset, out bUpdated, out bChanged);
+            Assert.Equal(new[] { false, true, false }, new[] { bReset, bUpdated, bChanged });
             Assert.Equal("4.00", tmpDb.currentTreeTable.getParameter(15).getProcessed());
         }
     }

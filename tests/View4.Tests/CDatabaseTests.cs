@@ -31,6 +31,8 @@ Node:id=10|parentId=4|kind=parameter|type=string|name_eng=Wide|stringType=UTF16|
 Node:id=7|parentId=1|kind=separator|name_eng=Group|editable=true
 Node:id=8|parentId=1|kind=parameter|type=value|name_eng=New|versions=2|default=5
 Node:id=11|parentId=1|kind=parameter|type=combo|name_eng=Pump|toggle=true
+Node:id=12|parentId=4|kind=parameter|type=string|name_eng=Note|versions=2|minLevel=2
+Node:id=12|parentId=4|kind=parameter|type=value|name_eng=Note|versions=1|minLevel=2|default=3
 Entry:key=3|value=0|name_eng=Off|name_deu=Aus|icon=0
 Entry:key=3|value=1|name_eng=On|name_deu=Ein|icon=1
 Entry:key=3|value=2|name_eng=Auto
@@ -240,9 +242,13 @@ Menu:name=Tool|button=true|versions=1";
             m_db.userLevel = 2;
             p<CValueParameter>(2).setProcessed("30");
             p<CStringParameter>(5).setInvariantValue("xy", TParameterDataSource.PARAMETER_DATA_DEVICE);
+            p<CStringParameter>(12).setProcessed("abc");
             CTreeNode tmpOld = node(2);
 
-            m_db.convertVersion(1);
+            bool bReset, bUpdated, bChanged;
+            m_db.convertVersion(1, out bReset, out bUpdated, out bChanged);
+            Assert.Equal(new[] { true, true, true }, new[] { bReset, bUpdated, bChanged });
+            Assert.Equal("3", p<CValueParameter>(12).getInvariantValue());
             Assert.Equal(1, m_db.versionTable.currentVersionNr);
             Assert.NotSame(tmpOld, node(2));
             Assert.Null(node(8));
