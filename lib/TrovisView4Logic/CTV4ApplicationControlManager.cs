@@ -580,6 +580,7 @@ namespace IXRIRIO.TrovisView4Logic
             {
                 m_database.convertVersion(a_nVersionNr, out bReset, out bUpdated, out bChanged);
                 setModified();
+                projectData.consistentDataSet = false;
             });
             a_bHardReset = bReset;
             a_bConfigUpdated = bUpdated;
@@ -749,6 +750,7 @@ namespace IXRIRIO.TrovisView4Logic
             {
                 m_bModified |= !m_bLoading;
                 m_bRebuildPending = true;
+                projectData.consistentDataSet &= m_bLoading || a_sender.parameterSource == TParameterDataSource.PARAMETER_DATA_DEVICE;
             }
         }
 
