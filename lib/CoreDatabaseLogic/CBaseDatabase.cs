@@ -323,7 +323,8 @@ namespace IXRIRIO.CoreDatabaseLogic
             return new CMainTable();
         }
 
-        private CTreeTable buildTree(int a_nVersionNr)
+        /// <summary>Builds the tree of a version with default values; the current tree stays.</summary>
+        public CTreeTable buildTree(int a_nVersionNr)
         {
             CTreeTable tmpTree = new CTreeTable();
             CTurboDataTable tmpTable = requireTable("Node");

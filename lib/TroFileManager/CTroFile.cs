@@ -42,8 +42,10 @@ namespace IXRIRIO.TroFileManager
         /// <summary>
         /// Sets each parameter of the current tree found in the file (source FILE) and returns the
         /// project data. A file of another module or a damaged file throws InvalidDataException.
+        /// a_bCheckOnly reads the whole file into a new tree of the file's version instead, so a
+        /// damaged file throws before anything of the database is changed.
         /// </summary>
-        public static CTroProjectData read(string a_strPath, CBaseDatabase a_database)
+        public static CTroProjectData read(string a_strPath, CBaseDatabase a_database, bool a_bCheckOnly = false)
         {
             string strKey;
             int nVersion;
@@ -65,9 +67,10 @@ namespace IXRIRIO.TroFileManager
                     description = (string)tmpData.Attribute("description") ?? "",
                     consistentDataSet = (bool?)tmpData.Attribute("consistentDataSet") ?? false
                 };
+                CTreeTable tmpTree = a_bCheckOnly ? a_database.buildTree(nVersion) : a_database.currentTreeTable;
                 foreach (XElement tmpElement in tmpRoot.Elements("Parameter"))
                 {
-                    CBaseParameter tmpParameter = a_database.currentTreeTable.getParameter((int)tmpElement.Attribute("id"));
+                    CBaseParameter tmpParameter = tmpTree.getParameter((int)tmpElement.Attribute("id"));
                     if (tmpParameter != null)
                     {
                         tmpParameter.setInvariantValue(tmpElement.Value, TParameterDataSource.PARAMETER_DATA_FILE);

@@ -468,7 +468,7 @@ namespace IXRIRIO.TrovisView4Logic
 
         /// <summary>
         /// Loads a parameter file, switching to its version first; false when the user kept the
-        /// unsaved data. A file of another module or a damaged file throws.
+        /// unsaved data. A file of another module or a damaged file throws and changes nothing.
         /// </summary>
         public bool loadFile(string a_strPath)
         {
@@ -479,11 +479,8 @@ namespace IXRIRIO.TrovisView4Logic
             string strKey;
             int nVersionNr;
             CTroFile.readHeader(a_strPath, out strKey, out nVersionNr);
-            if (!string.Equals(strKey, m_database.moduleFullKey, StringComparison.OrdinalIgnoreCase))
-            {
-                // throws: the file belongs to another module
-                CTroFile.read(a_strPath, m_database);
-            }
+            // throws, before anything is changed, for a file of another module or with a damaged value
+            CTroFile.read(a_strPath, m_database, true);
             bool bLoaded = false;
             lock (m_lock)
             {

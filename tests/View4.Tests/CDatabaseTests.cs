@@ -332,6 +332,17 @@ Menu:name=Tool|button=true|versions=1";
         }
 
         [Fact]
+        public void aDamagedFileIsFoundInItsOwnVersionBeforeAnyValueIsSet()
+        {
+            string strFile = m_folder.file("d.tro", "<TroFile moduleFullKey=\"Fam\\Valve\" version=\"2\"><Parameter id=\"2\">300</Parameter><Parameter id=\"8\">4,25</Parameter></TroFile>");
+            m_db.setVersion(1);
+            string[] tmpValues = m_db.currentTreeTable.parameters.Select(x => x.getInvariantValue()).ToArray();
+            Assert.Throws<InvalidDataException>(() => CTroFile.read(strFile, m_db, true));
+            Assert.Equal(tmpValues, m_db.currentTreeTable.parameters.Select(x => x.getInvariantValue()));
+            Assert.Equal(1, m_db.versionTable.currentVersionNr);
+        }
+
+        [Fact]
         public void theExportNestsTheVisibleDirectoriesWithShownValues()
         {
             string strFile = Path.Combine(m_folder.path, "e.xml");
