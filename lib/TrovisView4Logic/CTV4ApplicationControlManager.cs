@@ -663,6 +663,11 @@ namespace IXRIRIO.TrovisView4Logic
                 projectData.lastModifiedTime = DateTime.Now;
             }
             m_strLastWrittenPath = null;
+            if (!Path.IsPathRooted(fileName))
+            {
+                // a project not yet saved or loaded is offered the automatic name, made now from the current values
+                filenameManager.updateFilename();
+            }
             if (!a_callback(a_node) || m_strLastWrittenPath == null)
             {
                 return false;
