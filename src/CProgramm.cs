@@ -109,9 +109,18 @@ namespace IXRIRIO.View4
             {
                 nVersion = -1;
             }
-            if (strModuleKey == null && a_parser.fileName != null)
+            if (a_parser.fileName != null)
             {
-                CTroFile.readHeader(a_parser.fileName, out strModuleKey, out nVersion);
+                // The database starts in the file's version, so loading it switches no version
+                // before the window has built its add-ons; a version given by /db is kept.
+                string strFileKey;
+                int nFileVersion;
+                CTroFile.readHeader(a_parser.fileName, out strFileKey, out nFileVersion);
+                if (strModuleKey == null || string.Equals(strModuleKey, strFileKey, StringComparison.OrdinalIgnoreCase))
+                {
+                    strModuleKey = strModuleKey ?? strFileKey;
+                    nVersion = nVersion < 0 ? nFileVersion : nVersion;
+                }
             }
             if (strModuleKey == null)
             {
