@@ -135,6 +135,7 @@ namespace IXRIRIO.View4
                 {
                     CGUIResourceManager.resourceManager.setLanguage(tmpChooser.language);
                     CWPFCommonLanguages.rm.setLanguage(tmpChooser.language);
+                    CSettingsManager.languageDefault = CGUIResourceManager.language;
                 }
             }
             if (a_parser.compileDatabaseInMain)
