@@ -60,13 +60,22 @@ namespace IXRIRIO.BaseResourceManager
         /// </summary>
         public string getString(string a_strToken)
         {
+            return getStringInLanguage(a_strToken, m_strLanguage);
+        }
+
+        /// <summary>
+        /// The text of a token in the given language (three-letter ISO code), with the fallback
+        /// of getString.
+        /// </summary>
+        public string getStringInLanguage(string a_strToken, string a_strLanguage)
+        {
             Dictionary<string, string> dictTexts;
             if (a_strToken == null || !m_texts.TryGetValue(a_strToken, out dictTexts))
             {
                 return a_strToken;
             }
             string strText;
-            if (dictTexts.TryGetValue(m_strLanguage, out strText) && strText != "")
+            if (dictTexts.TryGetValue(a_strLanguage, out strText) && strText != "")
             {
                 return strText;
             }

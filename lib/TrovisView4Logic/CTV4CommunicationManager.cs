@@ -113,10 +113,13 @@ namespace IXRIRIO.TrovisView4Logic
             get { return database != null && database.currentMainTable.address != null; }
         }
 
-        /// <summary>The name of the addressing dialog.</summary>
+        /// <summary>
+        /// The name of the addressing dialog, in the database's language: Options > Language
+        /// switches that language before this library's and then reads the name.
+        /// </summary>
         public string addressingDialogName
         {
-            get { return CWPFCommonLanguages.rm.getString("strCommAddressingDialog"); }
+            get { return CWPFCommonLanguages.rm.getStringInLanguage("strCommAddressingDialog", database.language); }
         }
 
         private CSdcTable currentProtocol
