@@ -1904,6 +1904,9 @@ namespace IXRIRIO.View4 {
 					}
 				}
 			}
+			// The add-on filter has the last word: the layout may have opened a window of an
+			// add-on that the current user level or version hides.
+			this.filterAddOns();
 		}
 
 		/// <summary>
