@@ -185,6 +185,7 @@ public class DockSite : Panel
             {
                 DockableWindow window = windows[Guid.Parse(f[1])];
                 oldGroups.Add(window.Parent as WindowGroup ?? window.m_lastGroup);
+                bool bWasOpen = window.Parent is WindowGroup;
                 (window.Parent as WindowGroup)?.Windows.Remove(window);
                 window.unhide();
                 window.Pinned = bool.Parse(f[7]);
@@ -196,6 +197,11 @@ public class DockSite : Panel
                 else
                 {
                     window.hide(this, group, int.Parse(f[4]));
+                    if (bWasOpen)
+                    {
+                        // As DockableWindow.Close does, so the window's owner sees it closed.
+                        window.raiseClosed();
+                    }
                 }
             }
             string[] first = entries.First();

@@ -84,6 +84,15 @@ public class DockableWindow : Decorator
         m_lastGroup = null;
     }
 
+    /// <summary>Raises Closed, for a window the site's layout has hidden.</summary>
+    internal void raiseClosed()
+    {
+        if (Closed != null)
+        {
+            Closed(this, EventArgs.Empty);
+        }
+    }
+
     /// <summary>Shows and selects the window (again where it was when closed).</summary>
     public void Open() => Open(WindowOpenMethod.OnScreenSelect);
 
