@@ -47,6 +47,13 @@ namespace IXRIRIO.TV4DatabasePrinter
                 return;
             }
             Size tmpPage = new Size(tmpDialog.PrintableAreaWidth, tmpDialog.PrintableAreaHeight);
+            if (a_content.Parent != null || VisualTreeHelper.GetParent(a_content) != null)
+            {
+                // An element with a parent (one on screen) stays in its place: a picture of it in
+                // its size is printed instead.
+                a_content = new Border { Width = a_content.ActualWidth, Height = a_content.ActualHeight,
+                    Background = new VisualBrush(a_content) { ViewboxUnits = BrushMappingMode.Absolute, Viewbox = new Rect(a_content.RenderSize) } };
+            }
             a_content.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
             Size tmpSize = a_content.DesiredSize;
             double fScale = Math.Min(1.0, Math.Min(tmpPage.Width / Math.Max(1, tmpSize.Width), (tmpPage.Height - 60) / Math.Max(1, tmpSize.Height)));
