@@ -163,10 +163,15 @@ namespace IXRIRIO.CoreDatabaseLogic
             valueChanged(TParameterDataSource.PARAMETER_DATA_HAND);
         }
 
-        /// <summary>The processed form of a raw value ("r" format).</summary>
+        /// <summary>The processed form of a raw value ("r" format, invariant or in the user's culture).</summary>
         public string getProcessedFromRaw(string a_strRaw)
         {
-            return toProcessed(CBaseDatabase.parse(a_strRaw));
+            double fRaw;
+            if (!CMathHelper.tryParseDouble(a_strRaw, out fRaw))
+            {
+                throw new FormatException("'" + a_strRaw + "' is no number.");
+            }
+            return toProcessed(fRaw);
         }
 
         /// <summary>"min ... max" processed, an unlimited side left out; "" when unlimited.</summary>

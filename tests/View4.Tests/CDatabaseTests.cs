@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -115,6 +116,17 @@ Menu:name=Tool|button=true|versions=1";
             Assert.Equal("20.0", tmpTemp.getProcessed());
             Assert.Equal("0.0 ... 100.0", tmpTemp.getProcessedRangeString());
             Assert.Equal("3.3", tmpTemp.getProcessedFromRaw("33"));
+            CultureInfo tmpCulture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                // CEditValueDlg passes the limits in the user's number format.
+                Assert.Equal("2.0", tmpTemp.getProcessedFromRaw(20.25.ToString("r")));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = tmpCulture;
+            }
 
             tmpTemp.setProcessed("12.25");
             Assert.Equal("125", tmpTemp.getInvariantValue());
