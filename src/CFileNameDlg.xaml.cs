@@ -128,6 +128,12 @@ namespace IXRIRIO.View4
             }
 
             CFilenameParameterListBoxEntry currentEntry = ((CheckBox)sender).DataContext as CFilenameParameterListBoxEntry;
+            // A check box created checked by its binding raises Checked too; a placeholder the
+            // text already holds is not added again.
+            if ( m_ctrlFormattingTextBox.Text.Contains( currentEntry.shortName ) )
+            {
+                return;
+            }
             
             // Remember current caret position
             if ( m_ctrlFormattingTextBox.SelectionStart > 0 )
