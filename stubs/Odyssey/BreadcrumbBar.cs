@@ -111,7 +111,7 @@ namespace Odyssey.Controls
             m_crumbPanel.Children.Clear();
             for (int i = 0; i < a_entries.Count; i++)
             {
-                m_crumbPanel.Children.Add(new BreadcrumbButton(this, a_entries.Take(i + 1).ToList(), childrenOf(a_entries[i]).Any()));
+                m_crumbPanel.Children.Add(new BreadcrumbButton(this, a_entries.Take(i + 1).ToList()));
             }
             if (a_bForce || strOld != m_strPath)
             {
@@ -172,16 +172,23 @@ namespace Odyssey.Controls
         private readonly BreadcrumbBar m_bar;
         private readonly List<object> m_trail;
 
-        internal BreadcrumbButton(BreadcrumbBar a_bar, List<object> a_trail, bool a_bHasChildren)
+        internal BreadcrumbButton(BreadcrumbBar a_bar, List<object> a_trail)
         {
             m_bar = a_bar;
             m_trail = a_trail;
             Orientation = Orientation.Horizontal;
             addButton(a_bar.createLabel(a_trail.Last()), (s, e) => m_bar.setEntries(m_trail, false));
-            if (a_bHasChildren)
-            {
-                addButton(new TextBlock { Text = "4", FontFamily = new FontFamily("Marlett"), VerticalAlignment = VerticalAlignment.Center }, openDropDown);
-            }
+            addButton(new TextBlock { Text = "4", FontFamily = new FontFamily("Marlett"), VerticalAlignment = VerticalAlignment.Center }, openDropDown);
+            updateArrow();
+            // The entry's children change with the user level while the path stays: the arrow is
+            // decided again after every layout pass.
+            LayoutUpdated += (s, e) => updateArrow();
+        }
+
+        /// <summary>Shows the arrow, the second button, only while the entry has children.</summary>
+        private void updateArrow()
+        {
+            Children[1].Visibility = m_bar.childrenOf(m_trail.Last()).Any() ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>Adds a handler of the attached DropDownOpenChanged event (XAML attribute on an ancestor).</summary>
