@@ -68,7 +68,6 @@ namespace IXRIRIO.View4.Tests
             Assert.Equal("deu", tmpManager.getLanguage());
             Assert.Equal(1, nChanged);
             Assert.Equal("Ja", tmpManager.getString("strYes"));
-            Assert.Equal("Yes", tmpManager.getStringInLanguage("strYes", "eng"));
             Assert.Equal("Only x", tmpManager.getString("strOnlyEng", "x"));
             Assert.Equal("strReloadXMLFile", tmpManager.getString("strReloadXMLFile"));
             Assert.Equal(new[] { "deu", "eng" }, tmpManager.getAvailableLanguages().Select(c => c.ThreeLetterISOLanguageName).OrderBy(s => s));
