@@ -22,7 +22,7 @@ namespace IXRIRIO.SampleAddOn
     {
         const string FLASHED_ELEMENT = "IXRIRIO.View4.CMainWindow.m_ctrlReadFromDeviceToolbarButton";
 
-        private StackPanel m_panel = new StackPanel { Margin = new Thickness(5) };
+        private StackPanel m_ctrlPanel = new StackPanel { Margin = new Thickness(5) };
         private TextBlock m_ctrlDirectoryTextBlock = new TextBlock();
         private TextBlock m_ctrlInfoTextBlock = new TextBlock { TextWrapping = TextWrapping.Wrap };
         private ListBox m_ctrlDroppedListBox = new ListBox { MinHeight = 80, AllowDrop = true };
@@ -61,10 +61,16 @@ namespace IXRIRIO.SampleAddOn
             };
             foreach (UIElement tmpElement in new UIElement[] { m_ctrlDirectoryTextBlock, m_ctrlDroppedListBox, tmpPrintButton, tmpFlashButton, m_ctrlInfoTextBlock })
             {
-                m_panel.Children.Add(tmpElement);
+                m_ctrlPanel.Children.Add(tmpElement);
             }
             MenuItem tmpMenuItem = new MenuItem { Name = "m_ctrlSampleAddOnMenuItem", Header = "Sample add-on window" };
-            tmpMenuItem.Click += (s, e) => visiblityRequestedEvent?.Invoke(this, EventArgs.Empty);
+            tmpMenuItem.Click += (s, e) =>
+            {
+                if (visiblityRequestedEvent != null)
+                {
+                    visiblityRequestedEvent(this, EventArgs.Empty);
+                }
+            };
             menuItem = tmpMenuItem;
             Button tmpToolBarButton = new Button { Name = "m_ctrlSampleAddOnToolbarButton", Content = "Main", ToolTip = "Show the parameters" };
             tmpToolBarButton.Click += (s, e) => tmpManager.executeCommand("View4.OpenMainWindow");
@@ -104,7 +110,7 @@ namespace IXRIRIO.SampleAddOn
 
         public TDockSituations defaultDock { get { return TDockSituations.DockedRight; } }
 
-        public FrameworkElement frameworkElement { get { return m_panel; } }
+        public FrameworkElement frameworkElement { get { return m_ctrlPanel; } }
 
         public string windowTitle { get { return "Sample add-on"; } }
 

@@ -10,335 +10,414 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 
-namespace Divelements.SandDock;
-
-/// <summary>Where a window is shown.</summary>
-public enum DockSituation
+namespace Divelements.SandDock
 {
-    /// <summary>In a split container of the site.</summary>
-    Docked,
-    /// <summary>In its own small window.</summary>
-    Floating
-}
-
-/// <summary>How a window is brought on screen.</summary>
-public enum WindowOpenMethod
-{
-    /// <summary>Shown and selected in its group.</summary>
-    OnScreenSelect,
-    /// <summary>Shown, selected, expanded and its window activated.</summary>
-    OnScreenActivate
-}
-
-/// <summary>Where a window may be docked or floated.</summary>
-public class DockingRules
-{
-    private readonly bool m_bAllowDocument;
-    internal readonly bool m_bFloatGrouped;
-    internal readonly bool m_bFloatSingle;
-
-    /// <summary>Rules: docked in the main (document) container, floating with its group, floating alone. All sides are allowed.</summary>
-    public DockingRules(bool a_bAllowDocument, bool a_bAllowFloatGrouped, bool a_bAllowFloatSingle)
+    /// <summary>Where a window is shown.</summary>
+    public enum DockSituation
     {
-        m_bAllowDocument = a_bAllowDocument;
-        m_bFloatGrouped = a_bAllowFloatGrouped;
-        m_bFloatSingle = a_bAllowFloatSingle;
-        AllowDockTop = AllowDockLeft = AllowDockBottom = AllowDockRight = true;
+        /// <summary>In a split container of the site.</summary>
+        Docked,
+        /// <summary>In its own small window.</summary>
+        Floating
     }
 
-    /// <summary>Docking at the top is allowed.</summary>
-    public bool AllowDockTop { get; set; }
-    /// <summary>Docking at the left is allowed.</summary>
-    public bool AllowDockLeft { get; set; }
-    /// <summary>Docking at the bottom is allowed.</summary>
-    public bool AllowDockBottom { get; set; }
-    /// <summary>Docking at the right is allowed.</summary>
-    public bool AllowDockRight { get; set; }
-
-    internal bool allowsFloat => m_bFloatGrouped || m_bFloatSingle;
-
-    internal bool allows(Dock? a_side) => a_side == null ? m_bAllowDocument : a_side == Dock.Top ? AllowDockTop
-        : a_side == Dock.Left ? AllowDockLeft : a_side == Dock.Bottom ? AllowDockBottom : AllowDockRight;
-}
-
-/// <summary>Data of the ShowWindowControls event: the handler may set the context menu the site then shows.</summary>
-public class ShowWindowControlsEventArgs : EventArgs
-{
-    internal ShowWindowControlsEventArgs(DockableWindow a_window)
+    /// <summary>How a window is brought on screen.</summary>
+    public enum WindowOpenMethod
     {
-        Window = a_window;
+        /// <summary>Shown and selected in its group.</summary>
+        OnScreenSelect,
+        /// <summary>Shown, selected, expanded and its window activated.</summary>
+        OnScreenActivate
     }
 
-    /// <summary>The window whose controls are requested.</summary>
-    public DockableWindow Window { get; private set; }
-    /// <summary>The menu to show, null for none.</summary>
-    public ContextMenu ContextMenu { get; set; }
-}
-
-/// <summary>
-/// Root of the docking layout: split containers with a Dock value take ContentSize at their side
-/// (in child order, resizable by dragging the gap), the one without fills the rest.
-/// </summary>
-public class DockSite : Panel
-{
-    /// <summary>Side of a split container.</summary>
-    public static readonly DependencyProperty DockProperty = DependencyProperty.RegisterAttached("Dock", typeof(Dock), typeof(DockSite),
-        new FrameworkPropertyMetadata(Dock.Left, FrameworkPropertyMetadataOptions.AffectsParentMeasure));
-    /// <summary>Width (left, right) or height (top, bottom) of a docked split container.</summary>
-    public static readonly DependencyProperty ContentSizeProperty = DependencyProperty.RegisterAttached("ContentSize", typeof(double), typeof(DockSite),
-        new FrameworkPropertyMetadata(200.0, FrameworkPropertyMetadataOptions.AffectsParentMeasure));
-    internal const double BAR = 24;
-    internal const double GAP = 4;
-    private const string LAYOUT_TAG = "SDL1";
-    internal readonly List<WindowGroup> m_floatingGroups = new List<WindowGroup>();
-    internal readonly List<DockableWindow> m_hidden = new List<DockableWindow>();
-    private readonly Dictionary<SplitContainer, Rect> m_splitters = new Dictionary<SplitContainer, Rect>();
-    private SplitContainer m_drag;
-
-    /// <summary>Constructor.</summary>
-    public DockSite()
+    /// <summary>Where a window may be docked or floated.</summary>
+    public class DockingRules
     {
-        SetResourceReference(BackgroundProperty, SystemColors.ControlBrushKey);
+        private readonly bool m_bAllowDocument;
+        internal readonly bool m_bFloatGrouped;
+        internal readonly bool m_bFloatSingle;
+
+        /// <summary>Rules: docked in the main (document) container, floating with its group, floating alone. All sides are allowed.</summary>
+        public DockingRules(bool a_bAllowDocument, bool a_bAllowFloatGrouped, bool a_bAllowFloatSingle)
+        {
+            m_bAllowDocument = a_bAllowDocument;
+            m_bFloatGrouped = a_bAllowFloatGrouped;
+            m_bFloatSingle = a_bAllowFloatSingle;
+            AllowDockTop = AllowDockLeft = AllowDockBottom = AllowDockRight = true;
+        }
+
+        /// <summary>Docking at the top is allowed.</summary>
+        public bool AllowDockTop { get; set; }
+        /// <summary>Docking at the left is allowed.</summary>
+        public bool AllowDockLeft { get; set; }
+        /// <summary>Docking at the bottom is allowed.</summary>
+        public bool AllowDockBottom { get; set; }
+        /// <summary>Docking at the right is allowed.</summary>
+        public bool AllowDockRight { get; set; }
+
+        internal bool allowsFloat
+        {
+            get { return m_bFloatGrouped || m_bFloatSingle; }
+        }
+
+        internal bool allows(Dock? a_side)
+        {
+            if (a_side == null)
+            {
+                return m_bAllowDocument;
+            }
+            if (a_side == Dock.Top)
+            {
+                return AllowDockTop;
+            }
+            if (a_side == Dock.Left)
+            {
+                return AllowDockLeft;
+            }
+            return a_side == Dock.Bottom ? AllowDockBottom : AllowDockRight;
+        }
     }
 
-    /// <summary>Gets the side of a split container.</summary>
-    public static Dock GetDock(UIElement a_element) => (Dock)a_element.GetValue(DockProperty);
-    /// <summary>Sets the side of a split container.</summary>
-    public static void SetDock(UIElement a_element, Dock a_value) => a_element.SetValue(DockProperty, a_value);
-    /// <summary>Gets the size of a docked split container.</summary>
-    public static double GetContentSize(UIElement a_element) => (double)a_element.GetValue(ContentSizeProperty);
-    /// <summary>Sets the size of a docked split container.</summary>
-    public static void SetContentSize(UIElement a_element, double a_value) => a_element.SetValue(ContentSizeProperty, a_value);
-
-    /// <summary>Raised when a window's options button is pressed; the menu the handler sets is shown.</summary>
-    public event EventHandler<ShowWindowControlsEventArgs> ShowWindowControls;
-
-    internal IEnumerable<SplitContainer> containers => InternalChildren.OfType<SplitContainer>();
-
-    /// <summary>All windows of the site: docked, floating and closed ones.</summary>
-    public IEnumerable<DockableWindow> GetAllWindows()
+    /// <summary>Data of the ShowWindowControls event: the handler may set the context menu the site then shows.</summary>
+    public class ShowWindowControlsEventArgs : EventArgs
     {
-        return containers.SelectMany(c => c.Children.OfType<WindowGroup>()).Concat(m_floatingGroups).SelectMany(g => g.Windows).Concat(m_hidden).ToList();
+        internal ShowWindowControlsEventArgs(DockableWindow a_window)
+        {
+            Window = a_window;
+        }
+
+        /// <summary>The window whose controls are requested.</summary>
+        public DockableWindow Window { get; private set; }
+        /// <summary>The menu to show, null for none.</summary>
+        public ContextMenu ContextMenu { get; set; }
     }
 
     /// <summary>
-    /// The layout as text: container sizes and per window its group, side, index, selected, open,
-    /// pinned, floating state and bounds; closed windows only with a_bIncludeClosed.
+    /// Root of the docking layout: split containers with a Dock value take ContentSize at their side
+    /// (in child order, resizable by dragging the gap), the one without fills the rest.
     /// </summary>
-    public string GetLayout(bool a_bIncludeClosed)
+    public class DockSite : Panel
     {
-        StringBuilder text = new StringBuilder(LAYOUT_TAG);
-        foreach (SplitContainer c in containers)
-        {
-            text.Append(string.Format(CultureInfo.InvariantCulture, "\nC;{0};{1}", sideName(c), GetContentSize(c)));
-        }
-        List<WindowGroup> groups = new List<WindowGroup>();
-        foreach (DockableWindow window in GetAllWindows())
-        {
-            WindowGroup group = window.Parent as WindowGroup;
-            bool bOpen = group != null;
-            group = group ?? window.m_lastGroup;
-            if (group == null || (!bOpen && !a_bIncludeClosed))
-            {
-                continue;
-            }
-            if (!groups.Contains(group))
-            {
-                groups.Add(group);
-            }
-            Rect bounds = group.floatRect;
-            text.Append(string.Format(CultureInfo.InvariantCulture, "\nW;{0};{1};{2};{3};{4};{5};{6};{7};{8};{9};{10};{11}",
-                window.Guid, groups.IndexOf(group), sideName(group.Parent as SplitContainer ?? group.m_home),
-                bOpen ? group.Windows.IndexOf(window) : window.m_nLastIndex, group.SelectedWindow == window, bOpen,
-                window.Pinned, group.isFloating, bounds.X, bounds.Y, bounds.Width, bounds.Height));
-        }
-        return text.ToString();
-    }
+        /// <summary>Side of a split container.</summary>
+        public static readonly DependencyProperty DockProperty = DependencyProperty.RegisterAttached("Dock", typeof(Dock), typeof(DockSite),
+            new FrameworkPropertyMetadata(Dock.Left, FrameworkPropertyMetadataOptions.AffectsParentMeasure));
+        /// <summary>Width (left, right) or height (top, bottom) of a docked split container.</summary>
+        public static readonly DependencyProperty ContentSizeProperty = DependencyProperty.RegisterAttached("ContentSize", typeof(double), typeof(DockSite),
+            new FrameworkPropertyMetadata(200.0, FrameworkPropertyMetadataOptions.AffectsParentMeasure));
+        internal const double BAR = 24;
+        internal const double GAP = 4;
+        private const string LAYOUT_TAG = "SDL1";
+        internal readonly List<WindowGroup> m_floatingGroups = new List<WindowGroup>();
+        internal readonly List<DockableWindow> m_hidden = new List<DockableWindow>();
+        private readonly Dictionary<SplitContainer, Rect> m_splitters = new Dictionary<SplitContainer, Rect>();
+        private SplitContainer m_drag;
 
-    /// <summary>Restores a layout of GetLayout; unknown windows, bad lines and other texts are skipped.</summary>
-    public void SetLayout(string a_strLayout)
-    {
-        string[] lines = (a_strLayout ?? "").Split('\n');
-        if (lines[0].Trim() != LAYOUT_TAG)
+        /// <summary>Constructor.</summary>
+        public DockSite()
         {
-            return;
+            SetResourceReference(BackgroundProperty, SystemColors.ControlBrushKey);
         }
-        Dictionary<Guid, DockableWindow> windows = GetAllWindows().GroupBy(w => w.Guid).ToDictionary(g => g.Key, g => g.First());
-        List<string[]> windowLines = new List<string[]>();
-        foreach (string[] f in lines.Skip(1).Select(l => l.Trim().Split(';')))
+
+        /// <summary>Gets the side of a split container.</summary>
+        public static Dock GetDock(UIElement a_element)
         {
-            if (f.Length == 3 && f[0] == "C" && container(f[1]) != null && isNumber(f[2]) && number(f[2]) > 0)
-            {
-                SetContentSize(container(f[1]), number(f[2]));
-            }
-            else if (f.Length == 13 && f[0] == "W" && Guid.TryParse(f[1], out Guid id) && windows.ContainsKey(id) && int.TryParse(f[2], out _)
-                && int.TryParse(f[4], out _) && f.Skip(5).Take(4).All(b => bool.TryParse(b, out _)) && f.Skip(9).All(isNumber))
-            {
-                windowLines.Add(f);
-            }
+            return (Dock)a_element.GetValue(DockProperty);
         }
-        List<WindowGroup> oldGroups = new List<WindowGroup>();
-        foreach (IGrouping<int, string[]> entries in windowLines.GroupBy(f => int.Parse(f[2])).OrderBy(g => g.Key))
+
+        /// <summary>Sets the side of a split container.</summary>
+        public static void SetDock(UIElement a_element, Dock a_value)
         {
-            WindowGroup group = new WindowGroup();
-            foreach (string[] f in entries.OrderBy(e => int.Parse(e[4])))
+            a_element.SetValue(DockProperty, a_value);
+        }
+
+        /// <summary>Gets the size of a docked split container.</summary>
+        public static double GetContentSize(UIElement a_element)
+        {
+            return (double)a_element.GetValue(ContentSizeProperty);
+        }
+
+        /// <summary>Sets the size of a docked split container.</summary>
+        public static void SetContentSize(UIElement a_element, double a_value)
+        {
+            a_element.SetValue(ContentSizeProperty, a_value);
+        }
+
+        /// <summary>Raised when a window's options button is pressed; the menu the handler sets is shown.</summary>
+        public event EventHandler<ShowWindowControlsEventArgs> ShowWindowControls;
+
+        internal IEnumerable<SplitContainer> containers
+        {
+            get { return InternalChildren.OfType<SplitContainer>(); }
+        }
+
+        /// <summary>All windows of the site: docked, floating and closed ones.</summary>
+        public IEnumerable<DockableWindow> GetAllWindows()
+        {
+            return containers.SelectMany(c => c.Children.OfType<WindowGroup>()).Concat(m_floatingGroups).SelectMany(g => g.Windows).Concat(m_hidden).ToList();
+        }
+
+        /// <summary>
+        /// The layout as text: container sizes and per window its group, side, index, selected, open,
+        /// pinned, floating state and bounds; closed windows only with a_bIncludeClosed.
+        /// </summary>
+        public string GetLayout(bool a_bIncludeClosed)
+        {
+            StringBuilder tmpText = new StringBuilder(LAYOUT_TAG);
+            foreach (SplitContainer tmpContainer in containers)
             {
-                DockableWindow window = windows[Guid.Parse(f[1])];
-                oldGroups.Add(window.Parent as WindowGroup ?? window.m_lastGroup);
-                bool bWasOpen = window.Parent is WindowGroup;
-                (window.Parent as WindowGroup)?.Windows.Remove(window);
-                window.unhide();
-                window.Pinned = bool.Parse(f[7]);
-                if (bool.Parse(f[6]))
+                tmpText.Append(string.Format(CultureInfo.InvariantCulture, "\nC;{0};{1}", sideName(tmpContainer), GetContentSize(tmpContainer)));
+            }
+            List<WindowGroup> tmpGroups = new List<WindowGroup>();
+            foreach (DockableWindow tmpWindow in GetAllWindows())
+            {
+                WindowGroup tmpGroup = tmpWindow.Parent as WindowGroup;
+                bool bOpen = tmpGroup != null;
+                tmpGroup = tmpGroup ?? tmpWindow.m_lastGroup;
+                if (tmpGroup == null || (!bOpen && !a_bIncludeClosed))
                 {
-                    group.Windows.Add(window);
-                    group.SelectedWindow = bool.Parse(f[5]) ? window : group.SelectedWindow;
+                    continue;
                 }
-                else
+                if (!tmpGroups.Contains(tmpGroup))
                 {
-                    window.hide(this, group, int.Parse(f[4]));
-                    if (bWasOpen)
+                    tmpGroups.Add(tmpGroup);
+                }
+                Rect tmpBounds = tmpGroup.floatRect;
+                tmpText.Append(string.Format(CultureInfo.InvariantCulture, "\nW;{0};{1};{2};{3};{4};{5};{6};{7};{8};{9};{10};{11}",
+                    tmpWindow.Guid, tmpGroups.IndexOf(tmpGroup), sideName(tmpGroup.Parent as SplitContainer ?? tmpGroup.m_home),
+                    bOpen ? tmpGroup.Windows.IndexOf(tmpWindow) : tmpWindow.m_nLastIndex, tmpGroup.SelectedWindow == tmpWindow, bOpen,
+                    tmpWindow.Pinned, tmpGroup.isFloating, tmpBounds.X, tmpBounds.Y, tmpBounds.Width, tmpBounds.Height));
+            }
+            return tmpText.ToString();
+        }
+
+        /// <summary>Restores a layout of GetLayout; unknown windows, bad lines and other texts are skipped.</summary>
+        public void SetLayout(string a_strLayout)
+        {
+            string[] tmpLines = (a_strLayout ?? "").Split('\n');
+            if (tmpLines[0].Trim() != LAYOUT_TAG)
+            {
+                return;
+            }
+            Dictionary<Guid, DockableWindow> tmpWindows = GetAllWindows().GroupBy(w => w.Guid).ToDictionary(g => g.Key, g => g.First());
+            List<string[]> tmpWindowLines = new List<string[]>();
+            foreach (string[] tmpFields in tmpLines.Skip(1).Select(l => l.Trim().Split(';')))
+            {
+                if (tmpFields.Length == 3 && tmpFields[0] == "C" && container(tmpFields[1]) != null && isNumber(tmpFields[2]) && number(tmpFields[2]) > 0)
+                {
+                    SetContentSize(container(tmpFields[1]), number(tmpFields[2]));
+                }
+                else if (tmpFields.Length == 13 && tmpFields[0] == "W" && Guid.TryParse(tmpFields[1], out Guid tmpId) && tmpWindows.ContainsKey(tmpId)
+                    && int.TryParse(tmpFields[2], out _) && int.TryParse(tmpFields[4], out _) && tmpFields.Skip(5).Take(4).All(b => bool.TryParse(b, out _))
+                    && tmpFields.Skip(9).All(isNumber))
+                {
+                    tmpWindowLines.Add(tmpFields);
+                }
+            }
+            List<WindowGroup> tmpOldGroups = new List<WindowGroup>();
+            foreach (IGrouping<int, string[]> tmpEntries in tmpWindowLines.GroupBy(f => int.Parse(f[2])).OrderBy(g => g.Key))
+            {
+                WindowGroup tmpGroup = new WindowGroup();
+                foreach (string[] tmpFields in tmpEntries.OrderBy(e => int.Parse(e[4])))
+                {
+                    DockableWindow tmpWindow = tmpWindows[Guid.Parse(tmpFields[1])];
+                    WindowGroup tmpParent = tmpWindow.Parent as WindowGroup;
+                    tmpOldGroups.Add(tmpParent ?? tmpWindow.m_lastGroup);
+                    bool bWasOpen = tmpParent != null;
+                    if (tmpParent != null)
                     {
-                        // As DockableWindow.Close does, so the window's owner sees it closed.
-                        window.raiseClosed();
+                        tmpParent.Windows.Remove(tmpWindow);
+                    }
+                    tmpWindow.unhide();
+                    tmpWindow.Pinned = bool.Parse(tmpFields[7]);
+                    if (bool.Parse(tmpFields[6]))
+                    {
+                        tmpGroup.Windows.Add(tmpWindow);
+                        tmpGroup.SelectedWindow = bool.Parse(tmpFields[5]) ? tmpWindow : tmpGroup.SelectedWindow;
+                    }
+                    else
+                    {
+                        tmpWindow.hide(this, tmpGroup, int.Parse(tmpFields[4]));
+                        if (bWasOpen)
+                        {
+                            // As DockableWindow.Close does, so the window's owner sees it closed.
+                            tmpWindow.raiseClosed();
+                        }
                     }
                 }
+                string[] tmpFirst = tmpEntries.First();
+                SplitContainer tmpHome = container(tmpFirst[3]) ?? findContainer(tmpGroup);
+                if (tmpHome != null && bool.Parse(tmpFirst[8]))
+                {
+                    tmpGroup.m_home = tmpHome;
+                    tmpGroup.floatAt(number(tmpFirst[9]), number(tmpFirst[10]), number(tmpFirst[11]), number(tmpFirst[12]), WindowOpenMethod.OnScreenSelect);
+                }
+                else if (tmpHome != null)
+                {
+                    tmpHome.Children.Add(tmpGroup);
+                }
             }
-            string[] first = entries.First();
-            SplitContainer home = container(first[3]) ?? findContainer(group);
-            if (home != null && bool.Parse(first[8]))
+            foreach (WindowGroup tmpOld in tmpOldGroups.Where(g => g != null && g.Windows.Count == 0 && !tmpWindows.Values.Any(w => w.m_lastGroup == g)).Distinct())
             {
-                group.m_home = home;
-                group.floatAt(number(first[9]), number(first[10]), number(first[11]), number(first[12]), WindowOpenMethod.OnScreenSelect);
+                tmpOld.remove();
+            }
+        }
+
+        private static bool isNumber(string a_strText)
+        {
+            return double.TryParse(a_strText, NumberStyles.Float, CultureInfo.InvariantCulture, out _);
+        }
+
+        private static double number(string a_strText)
+        {
+            return double.Parse(a_strText, NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+
+        private static string sideName(SplitContainer a_container)
+        {
+            if (a_container == null)
+            {
+                return "";
+            }
+            Dock? tmpSide = a_container.side;
+            return tmpSide == null ? "Main" : tmpSide.Value.ToString();
+        }
+
+        private SplitContainer container(string a_strSide)
+        {
+            return containers.FirstOrDefault(c => sideName(c) == a_strSide);
+        }
+
+        internal SplitContainer findContainer(WindowGroup a_group)
+        {
+            return containers.Where(c => c.side != null && a_group.allows(c)).OrderBy(c => c.side == Dock.Left ? 0 : 1).FirstOrDefault()
+                ?? containers.FirstOrDefault(c => c.side == null);
+        }
+
+        internal void showWindowControls(DockableWindow a_window, UIElement a_target)
+        {
+            ShowWindowControlsEventArgs tmpArgs = new ShowWindowControlsEventArgs(a_window);
+            if (ShowWindowControls != null)
+            {
+                ShowWindowControls(this, tmpArgs);
+            }
+            if (tmpArgs.ContextMenu != null)
+            {
+                tmpArgs.ContextMenu.PlacementTarget = a_target;
+                tmpArgs.ContextMenu.Placement = PlacementMode.Bottom;
+                tmpArgs.ContextMenu.IsOpen = true;
+            }
+        }
+
+        internal static double finite(double a_fValue)
+        {
+            return double.IsInfinity(a_fValue) || double.IsNaN(a_fValue) ? 0 : a_fValue;
+        }
+
+        internal static Rect cut(ref Rect a_rest, Dock a_side, double a_fLength)
+        {
+            Rect tmpRect = a_rest;
+            if (a_side == Dock.Left || a_side == Dock.Right)
+            {
+                double fWidth = Math.Max(0, Math.Min(a_fLength, tmpRect.Width));
+                a_rest = new Rect(a_side == Dock.Left ? tmpRect.X + fWidth : tmpRect.X, tmpRect.Y, tmpRect.Width - fWidth, tmpRect.Height);
+                return new Rect(a_side == Dock.Left ? tmpRect.X : tmpRect.Right - fWidth, tmpRect.Y, fWidth, tmpRect.Height);
+            }
+            double fHeight = Math.Max(0, Math.Min(a_fLength, tmpRect.Height));
+            a_rest = new Rect(tmpRect.X, a_side == Dock.Top ? tmpRect.Y + fHeight : tmpRect.Y, tmpRect.Width, tmpRect.Height - fHeight);
+            return new Rect(tmpRect.X, a_side == Dock.Top ? tmpRect.Y : tmpRect.Bottom - fHeight, tmpRect.Width, fHeight);
+        }
+
+        internal static void place(UIElement a_element, Rect a_rect, bool a_bArrange)
+        {
+            if (a_bArrange)
+            {
+                a_element.Arrange(a_rect);
             }
             else
             {
-                home?.Children.Add(group);
+                a_element.Measure(a_rect.Size);
             }
         }
-        foreach (WindowGroup old in oldGroups.Where(g => g != null && g.Windows.Count == 0 && !windows.Values.Any(w => w.m_lastGroup == g)).Distinct())
+
+        private void layout(Size a_size, bool a_bArrange)
         {
-            old.remove();
-        }
-    }
-
-    private static bool isNumber(string a_strText) => double.TryParse(a_strText, NumberStyles.Float, CultureInfo.InvariantCulture, out _);
-
-    private static double number(string a_strText) => double.Parse(a_strText, NumberStyles.Float, CultureInfo.InvariantCulture);
-
-    private static string sideName(SplitContainer a_container) => a_container == null ? "" : (a_container.side?.ToString() ?? "Main");
-
-    private SplitContainer container(string a_strSide) => containers.FirstOrDefault(c => sideName(c) == a_strSide);
-
-    internal SplitContainer findContainer(WindowGroup a_group)
-    {
-        return containers.Where(c => c.side != null && a_group.allows(c)).OrderBy(c => c.side == Dock.Left ? 0 : 1).FirstOrDefault()
-            ?? containers.FirstOrDefault(c => c.side == null);
-    }
-
-    internal void showWindowControls(DockableWindow a_window, UIElement a_target)
-    {
-        ShowWindowControlsEventArgs args = new ShowWindowControlsEventArgs(a_window);
-        ShowWindowControls?.Invoke(this, args);
-        if (args.ContextMenu != null)
-        {
-            args.ContextMenu.PlacementTarget = a_target;
-            args.ContextMenu.Placement = PlacementMode.Bottom;
-            args.ContextMenu.IsOpen = true;
-        }
-    }
-
-    internal static double finite(double a_fValue) => double.IsInfinity(a_fValue) || double.IsNaN(a_fValue) ? 0 : a_fValue;
-
-    internal static Rect cut(ref Rect a_rest, Dock a_side, double a_fLength)
-    {
-        Rect r = a_rest;
-        if (a_side == Dock.Left || a_side == Dock.Right)
-        {
-            double w = Math.Max(0, Math.Min(a_fLength, r.Width));
-            a_rest = new Rect(a_side == Dock.Left ? r.X + w : r.X, r.Y, r.Width - w, r.Height);
-            return new Rect(a_side == Dock.Left ? r.X : r.Right - w, r.Y, w, r.Height);
-        }
-        double h = Math.Max(0, Math.Min(a_fLength, r.Height));
-        a_rest = new Rect(r.X, a_side == Dock.Top ? r.Y + h : r.Y, r.Width, r.Height - h);
-        return new Rect(r.X, a_side == Dock.Top ? r.Y : r.Bottom - h, r.Width, h);
-    }
-
-    internal static void place(UIElement a_element, Rect a_rect, bool a_bArrange)
-    {
-        if (a_bArrange) a_element.Arrange(a_rect); else a_element.Measure(a_rect.Size);
-    }
-
-    private void layout(Size a_size, bool a_bArrange)
-    {
-        Rect rest = new Rect(0, 0, finite(a_size.Width), finite(a_size.Height));
-        m_splitters.Clear();
-        foreach (SplitContainer container in containers.Where(c => c.side != null))
-        {
-            Dock side = container.side.Value;
-            double fOpen = container.hasOpen ? GetContentSize(container) : 0;
-            Rect slot = cut(ref rest, side, fOpen + (container.hasCollapsed ? BAR : 0));
-            Rect splitter = cut(ref rest, side, fOpen > 0 ? GAP : 0);
-            if (fOpen > 0)
+            Rect tmpRest = new Rect(0, 0, finite(a_size.Width), finite(a_size.Height));
+            m_splitters.Clear();
+            foreach (SplitContainer tmpContainer in containers.Where(c => c.side != null))
             {
-                m_splitters[container] = splitter;
+                Dock tmpSide = tmpContainer.side.Value;
+                double fOpen = tmpContainer.hasOpen ? GetContentSize(tmpContainer) : 0;
+                Rect tmpSlot = cut(ref tmpRest, tmpSide, fOpen + (tmpContainer.hasCollapsed ? BAR : 0));
+                Rect tmpSplitter = cut(ref tmpRest, tmpSide, fOpen > 0 ? GAP : 0);
+                if (fOpen > 0)
+                {
+                    m_splitters[tmpContainer] = tmpSplitter;
+                }
+                place(tmpContainer, tmpSlot, a_bArrange);
             }
-            place(container, slot, a_bArrange);
+            foreach (SplitContainer tmpContainer in containers.Where(c => c.side == null))
+            {
+                place(tmpContainer, tmpRest, a_bArrange);
+            }
         }
-        foreach (SplitContainer container in containers.Where(c => c.side == null))
+
+        protected override Size MeasureOverride(Size a_availableSize)
         {
-            place(container, rest, a_bArrange);
+            layout(a_availableSize, false);
+            return new Size(finite(a_availableSize.Width), finite(a_availableSize.Height));
         }
-    }
 
-    protected override Size MeasureOverride(Size a_availableSize)
-    {
-        layout(a_availableSize, false);
-        return new Size(finite(a_availableSize.Width), finite(a_availableSize.Height));
-    }
-
-    protected override Size ArrangeOverride(Size a_finalSize)
-    {
-        layout(a_finalSize, true);
-        return a_finalSize;
-    }
-
-    private SplitContainer hitSplitter(MouseEventArgs a_args)
-    {
-        return a_args.OriginalSource == this ? m_splitters.FirstOrDefault(s => s.Value.Contains(a_args.GetPosition(this))).Key : null;
-    }
-
-    protected override void OnMouseLeftButtonDown(MouseButtonEventArgs a_args)
-    {
-        base.OnMouseLeftButtonDown(a_args);
-        m_drag = hitSplitter(a_args);
-        a_args.Handled = m_drag != null && CaptureMouse();
-    }
-
-    protected override void OnMouseMove(MouseEventArgs a_args)
-    {
-        base.OnMouseMove(a_args);
-        SplitContainer hit = m_drag ?? hitSplitter(a_args);
-        bool bHorizontal = hit != null && (hit.side == Dock.Left || hit.side == Dock.Right);
-        Cursor = hit == null ? null : bHorizontal ? Cursors.SizeWE : Cursors.SizeNS;
-        if (m_drag != null)
+        protected override Size ArrangeOverride(Size a_finalSize)
         {
-            Point p = a_args.GetPosition(this);
-            Vector o = VisualTreeHelper.GetOffset(m_drag);
-            Dock side = m_drag.side.Value;
-            double fSize = side == Dock.Left ? p.X - o.X : side == Dock.Right ? o.X + m_drag.ActualWidth - p.X : side == Dock.Top ? p.Y - o.Y : o.Y + m_drag.ActualHeight - p.Y;
-            fSize -= m_drag.hasCollapsed ? BAR : 0;
-            SetContentSize(m_drag, Math.Max(20, Math.Min(fSize, (bHorizontal ? ActualWidth : ActualHeight) - 50)));
+            layout(a_finalSize, true);
+            return a_finalSize;
         }
-    }
 
-    protected override void OnMouseLeftButtonUp(MouseButtonEventArgs a_args)
-    {
-        base.OnMouseLeftButtonUp(a_args);
-        if (m_drag != null)
+        private SplitContainer hitSplitter(MouseEventArgs a_args)
         {
-            m_drag = null;
-            ReleaseMouseCapture();
+            return a_args.OriginalSource == this ? m_splitters.FirstOrDefault(s => s.Value.Contains(a_args.GetPosition(this))).Key : null;
+        }
+
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs a_args)
+        {
+            base.OnMouseLeftButtonDown(a_args);
+            m_drag = hitSplitter(a_args);
+            a_args.Handled = m_drag != null && CaptureMouse();
+        }
+
+        protected override void OnMouseMove(MouseEventArgs a_args)
+        {
+            base.OnMouseMove(a_args);
+            SplitContainer tmpHit = m_drag ?? hitSplitter(a_args);
+            bool bHorizontal = tmpHit != null && (tmpHit.side == Dock.Left || tmpHit.side == Dock.Right);
+            Cursor = tmpHit == null ? null : bHorizontal ? Cursors.SizeWE : Cursors.SizeNS;
+            if (m_drag != null)
+            {
+                Point tmpPoint = a_args.GetPosition(this);
+                Vector tmpOffset = VisualTreeHelper.GetOffset(m_drag);
+                Dock tmpSide = m_drag.side.Value;
+                double fSize;
+                if (tmpSide == Dock.Left || tmpSide == Dock.Top)
+                {
+                    fSize = tmpSide == Dock.Left ? tmpPoint.X - tmpOffset.X : tmpPoint.Y - tmpOffset.Y;
+                }
+                else
+                {
+                    fSize = tmpSide == Dock.Right ? tmpOffset.X + m_drag.ActualWidth - tmpPoint.X : tmpOffset.Y + m_drag.ActualHeight - tmpPoint.Y;
+                }
+                fSize -= m_drag.hasCollapsed ? BAR : 0;
+                SetContentSize(m_drag, Math.Max(20, Math.Min(fSize, (bHorizontal ? ActualWidth : ActualHeight) - 50)));
+            }
+        }
+
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs a_args)
+        {
+            base.OnMouseLeftButtonUp(a_args);
+            if (m_drag != null)
+            {
+                m_drag = null;
+                ReleaseMouseCapture();
+            }
         }
     }
 }

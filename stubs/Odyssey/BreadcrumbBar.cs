@@ -25,9 +25,9 @@ namespace Odyssey.Controls
         /// <summary>Progress 0..100, shown as a fill behind the crumbs.</summary>
         public static readonly DependencyProperty ProgressValueProperty = DependencyProperty.Register("ProgressValue", typeof(double), typeof(BreadcrumbBar),
             new PropertyMetadata(0.0, (d, e) => ((BreadcrumbBar)d).m_progressScale.ScaleX = Math.Max(0, Math.Min(100, (double)e.NewValue)) / 100));
-        private static readonly DependencyProperty s_valueProperty = DependencyProperty.RegisterAttached("value", typeof(object), typeof(BreadcrumbBar));
+        private static readonly DependencyProperty valueProperty = DependencyProperty.RegisterAttached("value", typeof(object), typeof(BreadcrumbBar));
         private readonly ScaleTransform m_progressScale = new ScaleTransform(0, 1);
-        private readonly StackPanel m_crumbPanel = new StackPanel { Orientation = Orientation.Horizontal };
+        private readonly StackPanel m_ctrlCrumbPanel = new StackPanel { Orientation = Orientation.Horizontal };
         private List<object> m_entries = new List<object>();
         private object m_root;
         private string m_strPath = "";
@@ -39,10 +39,10 @@ namespace Odyssey.Controls
             SetResourceReference(BorderBrushProperty, SystemColors.ControlDarkBrushKey);
             BorderThickness = new Thickness(1);
             MinHeight = 24;
-            Grid grid = new Grid();
-            grid.Children.Add(new Rectangle { RenderTransform = m_progressScale, Fill = new SolidColorBrush(Color.FromArgb(0x60, 0x6C, 0xC0, 0x5A)) });
-            grid.Children.Add(m_crumbPanel);
-            Child = grid;
+            Grid tmpGrid = new Grid();
+            tmpGrid.Children.Add(new Rectangle { RenderTransform = m_progressScale, Fill = new SolidColorBrush(Color.FromArgb(0x60, 0x6C, 0xC0, 0x5A)) });
+            tmpGrid.Children.Add(m_ctrlCrumbPanel);
+            Child = tmpGrid;
         }
 
         /// <summary>Trace value of an entry (a path segment); without it the entry's text.</summary>
@@ -87,15 +87,15 @@ namespace Odyssey.Controls
 
         private List<object> resolve(string a_strPath)
         {
-            List<object> entries = new List<object>();
-            object entry = m_root;
-            string[] segments = (a_strPath ?? "").Split('\\');
-            for (int i = entry != null && segments[0] == traceOf(entry) ? 1 : 0; entry != null; i++)
+            List<object> tmpEntries = new List<object>();
+            object tmpEntry = m_root;
+            string[] tmpSegments = (a_strPath ?? "").Split('\\');
+            for (int i = tmpEntry != null && tmpSegments[0] == traceOf(tmpEntry) ? 1 : 0; tmpEntry != null; i++)
             {
-                entries.Add(entry);
-                entry = i < segments.Length ? childrenOf(entry).FirstOrDefault(c => traceOf(c) == segments[i]) : null;
+                tmpEntries.Add(tmpEntry);
+                tmpEntry = i < tmpSegments.Length ? childrenOf(tmpEntry).FirstOrDefault(c => traceOf(c) == tmpSegments[i]) : null;
             }
-            return entries;
+            return tmpEntries;
         }
 
         /// <summary>
@@ -108,10 +108,10 @@ namespace Odyssey.Controls
             m_entries = a_entries;
             SelectedItem = a_entries.LastOrDefault();
             m_strPath = string.Join("\\", a_entries.Select(traceOf));
-            m_crumbPanel.Children.Clear();
+            m_ctrlCrumbPanel.Children.Clear();
             for (int i = 0; i < a_entries.Count; i++)
             {
-                m_crumbPanel.Children.Add(new BreadcrumbButton(this, a_entries.Take(i + 1).ToList()));
+                m_ctrlCrumbPanel.Children.Add(new BreadcrumbButton(this, a_entries.Take(i + 1).ToList()));
             }
             if (a_bForce || strOld != m_strPath)
             {
@@ -125,9 +125,9 @@ namespace Odyssey.Controls
             {
                 return null;
             }
-            FrameworkElement helper = new FrameworkElement { DataContext = a_entry };
-            BindingOperations.SetBinding(helper, s_valueProperty, a_binding);
-            return helper.GetValue(s_valueProperty);
+            FrameworkElement tmpHelper = new FrameworkElement { DataContext = a_entry };
+            BindingOperations.SetBinding(tmpHelper, valueProperty, a_binding);
+            return tmpHelper.GetValue(valueProperty);
         }
 
         private string traceOf(object a_entry)
@@ -137,26 +137,31 @@ namespace Odyssey.Controls
 
         internal IEnumerable<object> childrenOf(object a_entry)
         {
-            return (evaluate(ItemsBinding, a_entry) as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
+            IEnumerable tmpChildren = evaluate(ItemsBinding, a_entry) as IEnumerable;
+            if (tmpChildren != null)
+            {
+                return tmpChildren.Cast<object>().ToList();
+            }
+            return new List<object>();
         }
 
         /// <summary>Image and text of an entry, bound with the entry as data context.</summary>
         internal FrameworkElement createLabel(object a_entry)
         {
-            Image image = new Image { Width = 16, Height = 16, Margin = new Thickness(0, 0, 4, 0), Visibility = ImageBinding == null ? Visibility.Collapsed : Visibility.Visible };
-            TextBlock text = new TextBlock { VerticalAlignment = VerticalAlignment.Center, Text = Convert.ToString(a_entry, CultureInfo.CurrentCulture) };
+            Image tmpImage = new Image { Width = 16, Height = 16, Margin = new Thickness(0, 0, 4, 0), Visibility = ImageBinding == null ? Visibility.Collapsed : Visibility.Visible };
+            TextBlock tmpText = new TextBlock { VerticalAlignment = VerticalAlignment.Center, Text = Convert.ToString(a_entry, CultureInfo.CurrentCulture) };
             if (ImageBinding != null)
             {
-                image.SetBinding(Image.SourceProperty, ImageBinding);
+                tmpImage.SetBinding(Image.SourceProperty, ImageBinding);
             }
             if (DisplayMemberBinding != null)
             {
-                text.SetBinding(TextBlock.TextProperty, DisplayMemberBinding);
+                tmpText.SetBinding(TextBlock.TextProperty, DisplayMemberBinding);
             }
-            StackPanel label = new StackPanel { Orientation = Orientation.Horizontal, DataContext = a_entry };
-            label.Children.Add(image);
-            label.Children.Add(text);
-            return label;
+            StackPanel tmpLabel = new StackPanel { Orientation = Orientation.Horizontal, DataContext = a_entry };
+            tmpLabel.Children.Add(tmpImage);
+            tmpLabel.Children.Add(tmpText);
+            return tmpLabel;
         }
     }
 
@@ -202,24 +207,24 @@ namespace Odyssey.Controls
 
         private void addButton(object a_content, RoutedEventHandler a_click)
         {
-            Button button = new Button { Content = a_content, Focusable = false, Padding = new Thickness(3, 1, 3, 1) };
-            button.SetResourceReference(StyleProperty, ToolBar.ButtonStyleKey);
-            button.Click += a_click;
-            Children.Add(button);
+            Button tmpButton = new Button { Content = a_content, Focusable = false, Padding = new Thickness(3, 1, 3, 1) };
+            tmpButton.SetResourceReference(StyleProperty, ToolBar.ButtonStyleKey);
+            tmpButton.Click += a_click;
+            Children.Add(tmpButton);
         }
 
         private void openDropDown(object a_sender, RoutedEventArgs a_args)
         {
-            ContextMenu menu = new ContextMenu { PlacementTarget = (UIElement)a_sender, Placement = PlacementMode.Bottom };
-            foreach (object child in m_bar.childrenOf(m_trail.Last()))
+            ContextMenu tmpMenu = new ContextMenu { PlacementTarget = (UIElement)a_sender, Placement = PlacementMode.Bottom };
+            foreach (object tmpChild in m_bar.childrenOf(m_trail.Last()))
             {
-                MenuItem item = new MenuItem { Header = m_bar.createLabel(child) };
-                item.Click += (s, e) => m_bar.setEntries(m_trail.Concat(new[] { child }).ToList(), false);
-                menu.Items.Add(item);
+                MenuItem tmpItem = new MenuItem { Header = m_bar.createLabel(tmpChild) };
+                tmpItem.Click += (s, e) => m_bar.setEntries(m_trail.Concat(new[] { tmpChild }).ToList(), false);
+                tmpMenu.Items.Add(tmpItem);
             }
-            menu.Opened += (s, e) => setDropDownPressed(true);
-            menu.Closed += (s, e) => setDropDownPressed(false);
-            menu.IsOpen = true;
+            tmpMenu.Opened += (s, e) => setDropDownPressed(true);
+            tmpMenu.Closed += (s, e) => setDropDownPressed(false);
+            tmpMenu.IsOpen = true;
         }
 
         /// <summary>
