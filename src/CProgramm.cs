@@ -112,14 +112,14 @@ namespace IXRIRIO.View4
             if (a_parser.fileName != null)
             {
                 // The database starts in the file's version, so loading it switches no version
-                // before the window has built its add-ons; a version given by /db is kept.
+                // before the window has built its add-ons; loading ends there in any case.
                 string strFileKey;
                 int nFileVersion;
                 CTroFile.readHeader(a_parser.fileName, out strFileKey, out nFileVersion);
                 if (strModuleKey == null || string.Equals(strModuleKey, strFileKey, StringComparison.OrdinalIgnoreCase))
                 {
                     strModuleKey = strModuleKey ?? strFileKey;
-                    nVersion = nVersion < 0 ? nFileVersion : nVersion;
+                    nVersion = nFileVersion;
                 }
             }
             if (strModuleKey == null)
