@@ -1016,9 +1016,9 @@ namespace IXRIRIO.View4 {
                 nIndex++;
             }
             // If the current level is not among the visible ones, the selection is made by name,
-            // using the user level value as an index into names.
+            // taking the name at the user level's position in ids.
             if ((nUserLevelIndex < 0)) {
-                this.m_ctrlUserLevelComboBox.SelectedItem = CProgramm.database.currentLevelTable.names[CProgramm.database.userLevel];
+                this.m_ctrlUserLevelComboBox.SelectedItem = CProgramm.database.currentLevelTable.names[Array.IndexOf(CProgramm.database.currentLevelTable.ids, CProgramm.database.userLevel)];
             }
             else {
                 this.m_ctrlUserLevelComboBox.SelectedIndex = nUserLevelIndex;

@@ -386,10 +386,10 @@ namespace IXRIRIO.View4
             {
                 // The store is scoped to the user and assembly. Any failure leaves the existing
                 // user settings in place.
-                System.IO.IsolatedStorage.IsolatedStorageFile tmpStore = System.IO.IsolatedStorage.IsolatedStorageFile.GetStore(System.IO.IsolatedStorage.IsolatedStorageScope.User | System.IO.IsolatedStorage.IsolatedStorageScope.Assembly, null, null);
+                using System.IO.IsolatedStorage.IsolatedStorageFile tmpStore = System.IO.IsolatedStorage.IsolatedStorageFile.GetStore(System.IO.IsolatedStorage.IsolatedStorageScope.User | System.IO.IsolatedStorage.IsolatedStorageScope.Assembly, null, null);
                 if (tmpStore.FileExists(getUserFileName()))
                 {
-                    System.IO.IsolatedStorage.IsolatedStorageFileStream tmpIsolatedFileStream = new System.IO.IsolatedStorage.IsolatedStorageFileStream(getUserFileName(), System.IO.FileMode.Open, System.IO.FileAccess.Read, tmpStore);
+                    using System.IO.IsolatedStorage.IsolatedStorageFileStream tmpIsolatedFileStream = new System.IO.IsolatedStorage.IsolatedStorageFileStream(getUserFileName(), System.IO.FileMode.Open, System.IO.FileAccess.Read, tmpStore);
                     m_userLayoutSettings = readSettings(tmpIsolatedFileStream);
 
                     tmpIsolatedFileStream.Close();
@@ -403,10 +403,10 @@ namespace IXRIRIO.View4
             // module settings
             try
             {
-                System.IO.IsolatedStorage.IsolatedStorageFile tmpStore = System.IO.IsolatedStorage.IsolatedStorageFile.GetStore(System.IO.IsolatedStorage.IsolatedStorageScope.User | System.IO.IsolatedStorage.IsolatedStorageScope.Assembly, null, null);
+                using System.IO.IsolatedStorage.IsolatedStorageFile tmpStore = System.IO.IsolatedStorage.IsolatedStorageFile.GetStore(System.IO.IsolatedStorage.IsolatedStorageScope.User | System.IO.IsolatedStorage.IsolatedStorageScope.Assembly, null, null);
                 // There is no existence check here. A missing module file throws and is ignored by
                 // the empty catch.
-                System.IO.IsolatedStorage.IsolatedStorageFileStream tmpIsolatedFileStream = new System.IO.IsolatedStorage.IsolatedStorageFileStream(getModuleFileName(), System.IO.FileMode.Open, System.IO.FileAccess.Read, tmpStore);
+                using System.IO.IsolatedStorage.IsolatedStorageFileStream tmpIsolatedFileStream = new System.IO.IsolatedStorage.IsolatedStorageFileStream(getModuleFileName(), System.IO.FileMode.Open, System.IO.FileAccess.Read, tmpStore);
                 m_moduleLayoutSettings = readSettings(tmpIsolatedFileStream);
 
                 tmpIsolatedFileStream.Close();

@@ -103,9 +103,9 @@ namespace IXRIRIO.View4
 
 		static private void save()
 		{
-			IsolatedStorageFile store = IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, null, null);
-			IsolatedStorageFileStream	stream			= new IsolatedStorageFileStream(getFileName(), FileMode.Create, FileAccess.Write, store);
-			StreamWriter				writer			= new StreamWriter(stream);
+			using IsolatedStorageFile store = IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, null, null);
+			using IsolatedStorageFileStream	stream			= new IsolatedStorageFileStream(getFileName(), FileMode.Create, FileAccess.Write, store);
+			using StreamWriter				writer			= new StreamWriter(stream);
 			foreach (string strFullPath in m_fileNames)
 			{
 				writer.WriteLine(strFullPath);

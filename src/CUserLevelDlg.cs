@@ -213,7 +213,7 @@ namespace IXRIRIO.View4
 
 			if (nSelectedIndex < 0)
 			{
-				m_ctrlUserLevelComboBox.SelectedItem = ((CBaseDatabase)CProgramm.database).currentLevelTable.names[((CBaseDatabase)CProgramm.database).userLevel];
+				m_ctrlUserLevelComboBox.SelectedItem = ((CBaseDatabase)CProgramm.database).currentLevelTable.names[Array.IndexOf(((CBaseDatabase)CProgramm.database).currentLevelTable.ids, ((CBaseDatabase)CProgramm.database).userLevel)];
 			}
 			else
 			{

@@ -32,25 +32,24 @@ namespace IXRIRIO.View4.Commands
         #region Event Handling
 
         /// <summary>
-        /// The list is rebuilt before the thread check. An event raised off the UI thread therefore
-        /// rebuilds it again when re-posted.
+        /// The list is rebuilt on the UI thread only, where CanExecute and Execute read it. An event
+        /// raised off the UI thread is re-posted first.
         /// </summary>
         private void versionTable_versionChangedEvent(object sender, EventArgs e)
         {
+            if (CTV4ApplicationControlManager.applicationControlManager.invokeObject.isInvokeRequired)
+            {
+                CTV4ApplicationControlManager.applicationControlManager.invokeObject.invoke(
+                    new EventHandler(versionTable_versionChangedEvent),
+                    new Object[] { sender, e });
+                return;
+            }
+
             updateCompatibleList();
 
             if (CanExecuteChanged != null)
             {
-                if (CTV4ApplicationControlManager.applicationControlManager.invokeObject.isInvokeRequired)
-                {
-                    CTV4ApplicationControlManager.applicationControlManager.invokeObject.invoke(
-                        new EventHandler(versionTable_versionChangedEvent),
-                        new Object[] { sender, e });
-                }
-                else
-                {
-                    CanExecuteChanged(this, EventArgs.Empty);
-                }
+                CanExecuteChanged(this, EventArgs.Empty);
             }
         } // private void versionTable_versionChangedEvent(object sender, EventArgs e)
 

@@ -24,7 +24,8 @@ namespace IXRIRIO.View4.Commands
             TrovisView4Logic.CTV4ApplicationControlManager.applicationControlManager.versionNotChangedEvent += new EventHandler(applicationControlManager_versionNotChangedEvent);
             TrovisView4Logic.CTV4ApplicationControlManager.applicationControlManager.versionChangingEvent += new EventHandler(applicationControlManager_versionChangingEvent);
             TrovisView4Logic.CTV4ApplicationControlManager.applicationControlManager.isOnlineModeChangedEvent += new EventHandler(applicationControlManager_isOnlineModeChangedEvent);
-            CProgramm.database.userLevelChangedEvent += database_userLevelChangedEvent;
+            if (CProgramm.database != null)
+                CProgramm.database.userLevelChangedEvent += database_userLevelChangedEvent;
         }
 
         private void applicationControlManager_versionNotChangedEvent(object sender, EventArgs e)
@@ -44,6 +45,7 @@ namespace IXRIRIO.View4.Commands
         private void versionTable_versionChangedEvent(object sender, EventArgs e)
         {
             initVersion();
+            onCanExecuteChanged();
         }
 
         /// <summary>
