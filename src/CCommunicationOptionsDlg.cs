@@ -85,7 +85,7 @@ namespace IXRIRIO.View4
             int tmpCounter = 0;
             // tmpCounter counts hidden tables too, so it matches positions in sdcProtcolTables,
             // not in the combo box. If the current protocol is hidden, nothing is selected (-1).
-            foreach (IBaseSdcTable tmpProtocolTable in ((CBaseDatabase)CProgramm.database).currentMainTable.sdcProtcolTables)
+            foreach (IBaseSdcTable tmpProtocolTable in CProgramm.database.currentMainTable.sdcProtcolTables)
             {
                 if (!tmpProtocolTable.hidden)
                 {
@@ -95,7 +95,7 @@ namespace IXRIRIO.View4
 
                     m_ctrlProtocolComboBox.Items.Add(item);
     
-                    if (tmpCounter==((CBaseDatabase)CProgramm.database).currentMainTable.sdcCurrentProtocolIndex)
+                    if (tmpCounter==CProgramm.database.currentMainTable.sdcCurrentProtocolIndex)
                     {
                         iCurrentIndex = m_ctrlProtocolComboBox.Items.Count - 1;
                     }
@@ -109,7 +109,7 @@ namespace IXRIRIO.View4
         private void m_ctrlProtocolComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             IBaseSdcTable protocolTable = (IBaseSdcTable)((ComboBoxItem)m_ctrlProtocolComboBox.SelectedItem).Tag;
-            ((CBaseDatabase)CProgramm.database).currentMainTable.sdcCurrentProtocolIndex = Array.IndexOf(((CBaseDatabase)CProgramm.database).currentMainTable.sdcProtcolTables, protocolTable);
+            CProgramm.database.currentMainTable.sdcCurrentProtocolIndex = Array.IndexOf(CProgramm.database.currentMainTable.sdcProtcolTables, protocolTable);
         }
        
         private void m_ctrlConnectionButton_Click(object sender, RoutedEventArgs e)

@@ -76,8 +76,8 @@ namespace IXRIRIO.View4
 
             if ( !String.IsNullOrEmpty( strRange ) )
             {
-                string strMinValue = (string)m_parameter.getProcessedFromRaw(m_parameter.minValue.ToString("r"));
-                string strMaxValue = (string)m_parameter.getProcessedFromRaw(m_parameter.maxValue.ToString("r"));
+                string strMinValue = m_parameter.getProcessedFromRaw(m_parameter.minValue.ToString("r"));
+                string strMaxValue = m_parameter.getProcessedFromRaw(m_parameter.maxValue.ToString("r"));
                 double fMinValue = double.MinValue;
 				double fMaxValue = double.MaxValue;
 				

@@ -159,7 +159,7 @@ namespace IXRIRIO.View4
             }
 
             CFilenameParameterListBoxEntry currentEntry = ((CheckBox)sender).DataContext as CFilenameParameterListBoxEntry;
-            Int32 iIndex = (Int32)m_ctrlFormattingTextBox.Text.IndexOf( currentEntry.shortName );
+            Int32 iIndex = m_ctrlFormattingTextBox.Text.IndexOf( currentEntry.shortName );
             if ( iIndex == -1 )
             {
                 return;

@@ -42,12 +42,12 @@ namespace IXRIRIO.View4
 
             // All extend values register with AffectsRender, so changing one redraws the frame
             // without any explicit invalidate.
-            extendProperty = (DependencyProperty)DependencyProperty.Register("extend", typeof(double), typeof(CFlashGuiElementAdorner), (PropertyMetadata)new FrameworkPropertyMetadata((object)0.0, FrameworkPropertyMetadataOptions.AffectsRender));
-            leftExtendProperty   = (DependencyProperty)DependencyProperty.Register("leftExtend", typeof(double), typeof(CFlashGuiElementAdorner), (PropertyMetadata)new FrameworkPropertyMetadata((object)0.0, FrameworkPropertyMetadataOptions.AffectsRender));
-            topExtendProperty    = (DependencyProperty)DependencyProperty.Register("topExtend", typeof(double), typeof(CFlashGuiElementAdorner), (PropertyMetadata)new FrameworkPropertyMetadata((object)0.0, FrameworkPropertyMetadataOptions.AffectsRender));
-            rightExtendProperty  = (DependencyProperty)DependencyProperty.Register("rightExtend", typeof(double), typeof(CFlashGuiElementAdorner), (PropertyMetadata)new FrameworkPropertyMetadata((object)0.0, FrameworkPropertyMetadataOptions.AffectsRender));
-            bottomExtendProperty = (DependencyProperty)DependencyProperty.Register("bottomExtend", typeof(double), typeof(CFlashGuiElementAdorner), (PropertyMetadata)new FrameworkPropertyMetadata((object)0.0, FrameworkPropertyMetadataOptions.AffectsRender));
-            isFilledProperty     = (DependencyProperty)DependencyProperty.Register("isFilled", typeof(bool), typeof(CFlashGuiElementAdorner), (PropertyMetadata)new FrameworkPropertyMetadata((object)true, FrameworkPropertyMetadataOptions.AffectsRender));
+            extendProperty = DependencyProperty.Register("extend", typeof(double), typeof(CFlashGuiElementAdorner), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender));
+            leftExtendProperty   = DependencyProperty.Register("leftExtend", typeof(double), typeof(CFlashGuiElementAdorner), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender));
+            topExtendProperty    = DependencyProperty.Register("topExtend", typeof(double), typeof(CFlashGuiElementAdorner), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender));
+            rightExtendProperty  = DependencyProperty.Register("rightExtend", typeof(double), typeof(CFlashGuiElementAdorner), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender));
+            bottomExtendProperty = DependencyProperty.Register("bottomExtend", typeof(double), typeof(CFlashGuiElementAdorner), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsRender));
+            isFilledProperty     = DependencyProperty.Register("isFilled", typeof(bool), typeof(CFlashGuiElementAdorner), new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.AffectsRender));
 
             // Each animation adds 1.5 to its stop offset over 2 seconds. For example, -0.1 moves
             // to 1.4, so the band crosses the whole 0 to 1 range and then leaves it.

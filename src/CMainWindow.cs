@@ -42,7 +42,7 @@ namespace IXRIRIO.View4 {
         /// <summary>
         /// Dependency property indicating whether the view content is maximized.
         /// </summary>
-        public static readonly System.Windows.DependencyProperty isViewContentMaximizedProperty = System.Windows.DependencyProperty.Register("isViewContentMaximized", typeof(bool), typeof(CMainWindow), new System.Windows.FrameworkPropertyMetadata(((bool)(false)), System.Windows.FrameworkPropertyMetadataOptions.None, new System.Windows.PropertyChangedCallback(isViewContentMaximizedChanged)));
+        public static readonly System.Windows.DependencyProperty isViewContentMaximizedProperty = System.Windows.DependencyProperty.Register("isViewContentMaximized", typeof(bool), typeof(CMainWindow), new System.Windows.FrameworkPropertyMetadata(false, System.Windows.FrameworkPropertyMetadataOptions.None, new System.Windows.PropertyChangedCallback(isViewContentMaximizedChanged)));
         
         public static readonly IXRIRIO.View4.Commands.CDummyCommand dummyCommand = new IXRIRIO.View4.Commands.CDummyCommand();
         
@@ -302,11 +302,11 @@ namespace IXRIRIO.View4 {
             this.updateLanguagesMenuItems();
             this.updateUserLevelToolbarEntries();
             this.m_ctrlInfoBar.updateInfoBar();
-            CTV4ApplicationControlManager.applicationControlManager.setCurrentDirectory((((CBaseDatabase)(CProgramm.database)).currentTreeTable.rootNode as CTV4DirectoryTreeNode));
+            CTV4ApplicationControlManager.applicationControlManager.setCurrentDirectory((CProgramm.database.currentTreeTable.rootNode as CTV4DirectoryTreeNode));
             CTV4StringParameter.editDelegate = new CTV4StringParameter.doEditDelegate(this.editStringParameter);
             CTV4ValueParameter.editDelegate = new CTV4ValueParameter.doEditDelegate(this.editValueParameter);
             CTV4ComboParameter.editDelegate = new CTV4ComboParameter.doEditDelegate(this.editComboParameter);
-            ((CBaseDatabase)(CProgramm.database)).userLevelChangedEvent += new System.EventHandler(this.database_userLevelChangedEvent);
+            CProgramm.database.userLevelChangedEvent += new System.EventHandler(this.database_userLevelChangedEvent);
             CTV4ApplicationControlManager.applicationControlManager.isOnlineModeChangedEvent += new System.EventHandler(this.applicationControlManager_isOnlineModeChangedEvent);
             CTV4ApplicationControlManager.applicationControlManager.onlineModeProblemEvent += new System.EventHandler<COnlineProblemEventArgs>(this.communicationThread_onlineModeProblemEvent);
             CTV4ApplicationControlManager.applicationControlManager.fireEvents();
@@ -355,7 +355,7 @@ namespace IXRIRIO.View4 {
                     // Only the part of moduleFullKey before the first backslash is passed. For
                     // example "ABC\Sub" contributes "ABC". The current database language is the
                     // second argument.
-                    manager.InvokeMember("checkForUpdates", BindingFlags.InvokeMethod, null, managerObject, new object[] { "TROVIS-VIEW 4 " + CProgramm.database.moduleFullKey.Split('\\')[0], ((CBaseDatabase)(CProgramm.database)).language });
+                    manager.InvokeMember("checkForUpdates", BindingFlags.InvokeMethod, null, managerObject, new object[] { "TROVIS-VIEW 4 " + CProgramm.database.moduleFullKey.Split('\\')[0], CProgramm.database.language });
                 }
             }
             catch { }
@@ -638,7 +638,7 @@ namespace IXRIRIO.View4 {
                     rules.AllowDockBottom = ((addOnWindow.allowedDocking & TDockSituations.DockedBottom) == TDockSituations.DockedBottom);
                     rules.AllowDockRight = ((addOnWindow.allowedDocking & TDockSituations.DockedRight) == TDockSituations.DockedRight);
                     addOnDockableWindow.DockingRules = rules;
-                    ((DependencyObject)(addOnDockableWindow)).SetValue(KeyboardNavigation.TabNavigationProperty, KeyboardNavigationMode.Continue);
+                    addOnDockableWindow.SetValue(KeyboardNavigation.TabNavigationProperty, KeyboardNavigationMode.Continue);
                     addOnDockableWindow.Child = addOnWindow.frameworkElement;
                     Binding windowTitleBinding = new Binding();
                     windowTitleBinding.Source = addOnWindow;
@@ -796,7 +796,7 @@ namespace IXRIRIO.View4 {
             // The entry is shown only when the main table has an address and the communication
             // manager offers an addressing dialog. Its header is then that dialog's name plus
             // "...".
-            if (((((CBaseDatabase)(CProgramm.database)).currentMainTable.address != null) 
+            if (((CProgramm.database.currentMainTable.address != null) 
                         && CTV4ApplicationControlManager.applicationControlManager.communicationManager.hasAddressingDialog)) {
                 this.m_ctrlAddressingMenuItem.Visibility = VisibilityState.Visible;
                 this.m_ctrlAddressingMenuItem.Header = (CTV4ApplicationControlManager.applicationControlManager.communicationManager.addressingDialogName + "...");
@@ -1206,7 +1206,7 @@ namespace IXRIRIO.View4 {
 			// The floated window fills the main window minus 15 px on each side. For example, a
 			// 1000 x 700 window gives 970 x 670 at Left + 15 and Top + 15.
 			ctrlMainDocumentWindow.FloatingSize = new Size((this.ActualWidth - 30.0), (this.ActualHeight - 30.0));
-			ctrlMainDocumentWindow.FloatingLocation = new Nullable<Point>(new Point((this.Left + 15.0), (this.Top + 15.0)));
+			ctrlMainDocumentWindow.FloatingLocation = new Point((this.Left + 15.0), (this.Top + 15.0));
 			ctrlMainDocumentWindow.Float(WindowOpenMethod.OnScreenActivate);
 		}
 

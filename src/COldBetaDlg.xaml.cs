@@ -35,11 +35,11 @@ namespace IXRIRIO.View4
 			if (this.IsVisible == true)
 			{
 				Int32Animation	ani	= new Int32Animation();
-				ani.To				= new Nullable<Int32>(0);
+				ani.To				= 0;
 				// Duration is the start value in seconds, so it counts down by about one per
 				// second; e.g. waitTime 10 reaches 0 about 12 seconds after the dialog opens.
 				ani.Duration		= new Duration(new TimeSpan(0, 0, this.waitTime));
-				ani.BeginTime		= new Nullable<TimeSpan>(new TimeSpan(0, 0, 2));
+				ani.BeginTime		= new TimeSpan(0, 0, 2);
 				this.BeginAnimation(waitTimeProperty, ani);
 			}
 		}

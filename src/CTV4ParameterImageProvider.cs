@@ -212,7 +212,7 @@ namespace IXRIRIO.View4
 			}
 
 			// Passing true makes the icon manager throw when the icon file cannot be loaded.
-			return CTV4IconManager.getImage(((CBaseDatabase)CProgramm.database).currentMainTable.getIconFilename(nIconIndex), true);
+			return CTV4IconManager.getImage(CProgramm.database.currentMainTable.getIconFilename(nIconIndex), true);
 		}
 
 

@@ -147,8 +147,8 @@ namespace IXRIRIO.View4
 		{
 			if (!string.IsNullOrEmpty(a_strLevelName))
 			{
-				string[] strArrayLevelNames = ((CBaseDatabase)CProgramm.database).currentLevelTable.names;
-				int[] nArrayLevelID = ((CBaseDatabase)CProgramm.database).currentLevelTable.ids;
+				string[] strArrayLevelNames = CProgramm.database.currentLevelTable.names;
+				int[] nArrayLevelID = CProgramm.database.currentLevelTable.ids;
 				for (int nIndex = 0; nIndex < strArrayLevelNames.Length; nIndex++)
 				{
 					if (strArrayLevelNames[nIndex] == a_strLevelName)
@@ -196,12 +196,12 @@ namespace IXRIRIO.View4
 
 			int nIndex = 0;
 			int nSelectedIndex = -1;
-			foreach (int nLevelID in ((CBaseDatabase)CProgramm.database).currentLevelTable.ids)
+			foreach (int nLevelID in CProgramm.database.currentLevelTable.ids)
 			{
-				if (((CBaseDatabase)CProgramm.database).currentLevelTable.isVisible(nLevelID))
+				if (CProgramm.database.currentLevelTable.isVisible(nLevelID))
 				{
-					string strLevelName = ((CBaseDatabase)CProgramm.database).currentLevelTable.names[nIndex];
-					if (nLevelID == ((CBaseDatabase)CProgramm.database).userLevel)
+					string strLevelName = CProgramm.database.currentLevelTable.names[nIndex];
+					if (nLevelID == CProgramm.database.userLevel)
 					{
 						nSelectedIndex = m_ctrlUserLevelComboBox.Items.Count;
 					}
@@ -213,7 +213,7 @@ namespace IXRIRIO.View4
 
 			if (nSelectedIndex < 0)
 			{
-				m_ctrlUserLevelComboBox.SelectedItem = ((CBaseDatabase)CProgramm.database).currentLevelTable.names[Array.IndexOf(((CBaseDatabase)CProgramm.database).currentLevelTable.ids, ((CBaseDatabase)CProgramm.database).userLevel)];
+				m_ctrlUserLevelComboBox.SelectedItem = CProgramm.database.currentLevelTable.names[Array.IndexOf(CProgramm.database.currentLevelTable.ids, CProgramm.database.userLevel)];
 			}
 			else
 			{
@@ -239,7 +239,7 @@ namespace IXRIRIO.View4
 		private void COKButton_Click(object sender, RoutedEventArgs e)
 		{
 			string strUserLevelText		= m_ctrlUserLevelComboBox.Text;
-			((CBaseDatabase)CProgramm.database).userLevel	= getUserLevelID(strUserLevelText);
+			CProgramm.database.userLevel	= getUserLevelID(strUserLevelText);
 		}
 
 		private void m_ctrlPasswordBox_PasswordChanged(object sender, RoutedEventArgs e)

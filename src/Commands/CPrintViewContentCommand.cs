@@ -52,7 +52,7 @@ namespace IXRIRIO.View4.Commands
 
         public void Execute(object parameter)
         {
-            TrovisView4Logic.CTV4ApplicationControlManager.applicationControlManager.printViewContent((IBaseDirectoryTreeNode)TrovisView4Logic.CTV4ApplicationControlManager.applicationControlManager.currentDirectory);
+            TrovisView4Logic.CTV4ApplicationControlManager.applicationControlManager.printViewContent(TrovisView4Logic.CTV4ApplicationControlManager.applicationControlManager.currentDirectory);
         }
 
         private static void printViewContent(IBaseDirectoryTreeNode a_directoryTreeNode)

@@ -3,7 +3,6 @@ using Microsoft.Win32;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreDatabaseLogic;
-using IXRIRIO.BaseResourceManager;
 using System.IO;
 using System.Windows.Input;
 using System.Security;
@@ -92,12 +91,12 @@ namespace IXRIRIO.View4.Commands
                 // "<text>|*.tro_abc|<old text>|*.tro", so the family extension is the default.
                 if (string.IsNullOrEmpty(CApplicationConfig.family))
                 {
-                    filter = ((CBaseLanguageResourceManager)CGUIResourceManager.resourceManager).getString("strSaveTroFilesFilter") + "|*.tro";
+                    filter = CGUIResourceManager.resourceManager.getString("strSaveTroFilesFilter") + "|*.tro";
                 }
                 else
                 {
-                    filter = ((CBaseLanguageResourceManager)CGUIResourceManager.resourceManager).getString("strSaveTroFilesFilter") + "|*.tro_" + CApplicationConfig.family;
-                    filter += "|" + ((CBaseLanguageResourceManager)CGUIResourceManager.resourceManager).getString("strSaveOldTroFilesFilter") + "|*.tro";
+                    filter = CGUIResourceManager.resourceManager.getString("strSaveTroFilesFilter") + "|*.tro_" + CApplicationConfig.family;
+                    filter += "|" + CGUIResourceManager.resourceManager.getString("strSaveOldTroFilesFilter") + "|*.tro";
                 }
 
                 // Proposes the current name without its extension, so the selected filter supplies
