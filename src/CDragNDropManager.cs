@@ -44,8 +44,7 @@ namespace IXRIRIO.View4 {
     /// </summary>
     private void m_mainVisual_PreviewDragOver(object sender, DragEventArgs e) {
       if(m_dragAndDropAdorner != null) {
-        Point p = e.GetPosition(m_mainVisual);
-        m_dragAndDropAdorner.position = p;
+        m_dragAndDropAdorner.position = e.GetPosition(m_mainVisual);
       }
     }
 

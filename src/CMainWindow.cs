@@ -934,10 +934,9 @@ namespace IXRIRIO.View4 {
         /// </summary>
         private void loadLanguageImages() {
             foreach (CultureInfo language in CGUIResourceManager.resourceManager.getAvailableLanguages()) {
-                string iniPath = CSettingsManager.trovisViewInstallPath;
                 // Each language's flag dictionary is a loose XAML file named after the
                 // three-letter ISO code, for example "deu.xaml". Missing files are simply skipped.
-                string resourceDictionaryPath = Path.Combine(iniPath, (language.ThreeLetterISOLanguageName + ".xaml"));
+                string resourceDictionaryPath = Path.Combine(CSettingsManager.trovisViewInstallPath, (language.ThreeLetterISOLanguageName + ".xaml"));
                 if (File.Exists(resourceDictionaryPath)) {
                     using (FileStream resourceFileStream = File.OpenRead(resourceDictionaryPath)) {
                         ResourceDictionary resourceDictionary = XamlReader.Load(resourceFileStream) as ResourceDictionary;
@@ -1621,8 +1620,7 @@ namespace IXRIRIO.View4 {
 					}
 				}
 				if ((iValueIndex != -1)) {
-					double dblValue = linkedTable.getValueForIndex(tableKey, valueColumn, iValueIndex);
-					a_Parameter.doubleValue = dblValue;
+					a_Parameter.doubleValue = linkedTable.getValueForIndex(tableKey, valueColumn, iValueIndex);
 					return true;
 				}
 				return false;
@@ -1998,8 +1996,7 @@ namespace IXRIRIO.View4 {
 				// Starts at now, so if no beta assembly file is found the age is zero and no
 				// dialog appears.
 				DateTime minimalAssemblyLastWriteTime = DateTime.Now;
-				Assembly[] AssamblyArray = AppDomain.CurrentDomain.GetAssemblies();
-				foreach (Assembly assamblyObject in AssamblyArray) {
+				foreach (Assembly assamblyObject in AppDomain.CurrentDomain.GetAssemblies()) {
 					if (BetaVersionAttribute.isAssemblyBeta(assamblyObject)) {
 						String strAssemblyPath = assamblyObject.CodeBase.Substring(8).Replace("/", @"\");
 						if (File.Exists(strAssemblyPath)) {

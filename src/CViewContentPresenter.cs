@@ -135,8 +135,7 @@ namespace IXRIRIO.View4
 			{
 				FrameworkElement contentControl = (FrameworkElement)Content;
 				contentControl.Measure(new System.Windows.Size(double.PositiveInfinity, double.PositiveInfinity));
-				Size desiredSize = contentControl.DesiredSize;
-				return desiredSize.Height;
+				return contentControl.DesiredSize.Height;
 			}
 			else
 			{
@@ -149,8 +148,7 @@ namespace IXRIRIO.View4
 				}
 
 				contentControl.Measure(new System.Windows.Size(double.PositiveInfinity, double.PositiveInfinity));
-				Size desiredSize = contentControl.DesiredSize;
-				return desiredSize.Height;
+				return contentControl.DesiredSize.Height;
 			}
 		}
 	}
