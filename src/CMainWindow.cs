@@ -350,12 +350,12 @@ namespace IXRIRIO.View4 {
                 if (File.Exists(sitExDllPath))
                 {
                     Assembly sitExAssembly = Assembly.LoadFrom(sitExDllPath);
-                    Type manager = sitExAssembly.GetType("IXRIRIO.SIT.COnlineUpdateManager");
-                    object managerObject = Activator.CreateInstance(manager);
+                    Type managerType = sitExAssembly.GetType("IXRIRIO.SIT.COnlineUpdateManager");
+                    object managerObject = Activator.CreateInstance(managerType);
                     // Only the part of moduleFullKey before the first backslash is passed. For
                     // example "ABC\Sub" contributes "ABC". The current database language is the
                     // second argument.
-                    manager.InvokeMember("checkForUpdates", BindingFlags.InvokeMethod, null, managerObject, new object[] { "TROVIS-VIEW 4 " + CProgramm.database.moduleFullKey.Split('\\')[0], CProgramm.database.language });
+                    managerType.InvokeMember("checkForUpdates", BindingFlags.InvokeMethod, null, managerObject, new object[] { "TROVIS-VIEW 4 " + CProgramm.database.moduleFullKey.Split('\\')[0], CProgramm.database.language });
                 }
             }
             catch { }
@@ -1170,29 +1170,29 @@ namespace IXRIRIO.View4 {
 			e.ContextMenu = new ContextMenu {
 				DataContext = e.Window
 			};
-			MenuItem cbMenuItem = new MenuItem {
+			MenuItem maximizeMenuItem = new MenuItem {
 				Header = CGUIResourceManager.resourceManager.getString("strMaximize")
 			};
-			cbMenuItem.Click+=this.ctrlMaximizeMenuItem_Click;
-			e.ContextMenu.Items.Add(cbMenuItem);
-			MenuItem cbMenuItem2 = new MenuItem {
+			maximizeMenuItem.Click+=this.ctrlMaximizeMenuItem_Click;
+			e.ContextMenu.Items.Add(maximizeMenuItem);
+			MenuItem dockedMenuItem = new MenuItem {
 				Header = CGUIResourceManager.resourceManager.getString("strDocked"),
 				IsChecked = true
 			};
-			cbMenuItem2.Click+=this.ctrlDockedMenuItem_Click;
+			dockedMenuItem.Click+=this.ctrlDockedMenuItem_Click;
 			Binding dockBinding = new Binding();
 			dockBinding.Source = e.Window;
 			dockBinding.Path = new PropertyPath("DockSituation");
 			dockBinding.Converter = new CDockSituationToBooleanConverter();
 			dockBinding.Mode = BindingMode.OneWay;
-			cbMenuItem2.SetBinding(MenuItem.IsCheckedProperty, dockBinding);
-			e.ContextMenu.Items.Add(cbMenuItem2);
+			dockedMenuItem.SetBinding(MenuItem.IsCheckedProperty, dockBinding);
+			e.ContextMenu.Items.Add(dockedMenuItem);
 			e.ContextMenu.Items.Add(new Separator());
-			MenuItem cbMenuItem3 = new MenuItem {
+			MenuItem closeMenuItem = new MenuItem {
 				Header = CGUIResourceManager.resourceManager.getString("strClose")
 			};
-			cbMenuItem3.Click+=this.ctrlCloseMenuItem_Click;
-			e.ContextMenu.Items.Add(cbMenuItem3);
+			closeMenuItem.Click+=this.ctrlCloseMenuItem_Click;
+			e.ContextMenu.Items.Add(closeMenuItem);
 		}
 
 		/// <summary>
@@ -1201,12 +1201,12 @@ namespace IXRIRIO.View4 {
 		/// <param name="sender">The source of the event.</param>
 		/// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
 		private void ctrlMaximizeMenuItem_Click(object sender, RoutedEventArgs e) {
-			DockableWindow ctrlMainDocumentWindow = (((MenuItem)(sender)).DataContext as DockableWindow);
+			DockableWindow dockableWindow = (((MenuItem)(sender)).DataContext as DockableWindow);
 			// The floated window fills the main window minus 15 px on each side. For example, a
 			// 1000 x 700 window gives 970 x 670 at Left + 15 and Top + 15.
-			ctrlMainDocumentWindow.FloatingSize = new Size((this.ActualWidth - 30.0), (this.ActualHeight - 30.0));
-			ctrlMainDocumentWindow.FloatingLocation = new Point((this.Left + 15.0), (this.Top + 15.0));
-			ctrlMainDocumentWindow.Float(WindowOpenMethod.OnScreenActivate);
+			dockableWindow.FloatingSize = new Size((this.ActualWidth - 30.0), (this.ActualHeight - 30.0));
+			dockableWindow.FloatingLocation = new Point((this.Left + 15.0), (this.Top + 15.0));
+			dockableWindow.Float(WindowOpenMethod.OnScreenActivate);
 		}
 
 		/// <summary>
@@ -2525,14 +2525,14 @@ namespace IXRIRIO.View4 {
 				}
 			}
 			if ((CTV4ApplicationControlManager.applicationControlManager.addOnVersionFilterDict.ContainsKey(a_addOn) == true)) {
-				bool userLevelVisible = false;
+				bool versionVisible = false;
 				foreach (int nVersion in CTV4ApplicationControlManager.applicationControlManager.addOnVersionFilterDict[a_addOn]) {
 					if ((nVersion == CProgramm.database.versionTable.currentVersionNr)) {
-						userLevelVisible = true;
+						versionVisible = true;
 						break;
 					}
 				}
-				if (!userLevelVisible) {
+				if (!versionVisible) {
 					return false;
 				}
 			}

@@ -160,10 +160,10 @@ namespace IXRIRIO.View4
             if (m_bExternalChange)
                 return;
 
-            Object alignemtObject = m_ctrlBreadCrumbBar.SelectedItem;
+            Object selectedItem = m_ctrlBreadCrumbBar.SelectedItem;
 
-            if (alignemtObject is CNavigationEntry)
-                CTV4ApplicationControlManager.applicationControlManager.openDirectory(((CNavigationEntry)alignemtObject).treeNode);
+            if (selectedItem is CNavigationEntry)
+                CTV4ApplicationControlManager.applicationControlManager.openDirectory(((CNavigationEntry)selectedItem).treeNode);
         }
 
         private void m_ctrlBreadCrumbBar_PathChanged(object sender, RoutedPropertyChangedEventArgs<string> e)

@@ -71,15 +71,15 @@ namespace IXRIRIO.View4
 		public ImageSource getParameterImage(IBaseTreeNode a_parameterTreeNode)
 		{
 			string strFileName = getParameterImageName(a_parameterTreeNode);
-			ImageSource iFile = null;
+			ImageSource tmpImgSrc = null;
 			if (strFileName != null)
 			{
 				// Resource keys are built as "parameter" + name + "Image", e.g.
 				// "parameterLockImage"; FindResource throws when a key is missing from the
 				// dictionary.
-				iFile = m_frameworkElement.FindResource("parameter" + strFileName + "Image") as ImageSource;
+				tmpImgSrc = m_frameworkElement.FindResource("parameter" + strFileName + "Image") as ImageSource;
 			}
-			return iFile;
+			return tmpImgSrc;
 		}
 
 
@@ -91,12 +91,12 @@ namespace IXRIRIO.View4
 		/// <value>null</value>, if no suitable image could be found.</returns>
 		public ImageSource getParameterOverlayImage(IBaseTreeNode a_parameterTreeNode)
 		{
-			ImageSource iFile = null;
+			ImageSource tmpImgSrc = null;
 			if (a_parameterTreeNode.isInvalid == true)
 			{
-				iFile = m_frameworkElement.FindResource("overlayXImage") as ImageSource;
+				tmpImgSrc = m_frameworkElement.FindResource("overlayXImage") as ImageSource;
 			}
-			return iFile;
+			return tmpImgSrc;
 		}
 
 

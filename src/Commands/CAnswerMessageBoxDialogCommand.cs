@@ -23,10 +23,10 @@ namespace IXRIRIO.View4.Commands
 
         public void Execute(object parameter)
         {
-            CAnsweredMessageBoxDlg cussDlg = new CAnsweredMessageBoxDlg();
+            CAnsweredMessageBoxDlg answeredDlg = new CAnsweredMessageBoxDlg();
 
-            cussDlg.Icon = Application.Current.MainWindow.Icon;
-            cussDlg.Owner = Application.Current.MainWindow;
+            answeredDlg.Icon = Application.Current.MainWindow.Icon;
+            answeredDlg.Owner = Application.Current.MainWindow;
 
             List<CAnsweredMessageBoxEntry> entryList = new List<CAnsweredMessageBoxEntry>();
 
@@ -50,8 +50,8 @@ namespace IXRIRIO.View4.Commands
                 entryList.Add(new CAnsweredMessageBoxEntry() { strDescText = ansStr, strDisplayText = title });
             }
 
-            cussDlg.setAnsweredList(entryList);
-            cussDlg.ShowDialog();
+            answeredDlg.setAnsweredList(entryList);
+            answeredDlg.ShowDialog();
         }
 
         #endregion ICommand
