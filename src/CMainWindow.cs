@@ -29,7 +29,6 @@ namespace IXRIRIO.View4 {
     using System.Windows.Markup;
     using System.Windows.Media;
     using System.Windows.Media.Animation;
-    using VisibilityState = System.Windows.Visibility;
     
     
     /// <summary>
@@ -324,7 +323,7 @@ namespace IXRIRIO.View4 {
             CTV4ApplicationControlManager.applicationControlManager.resetLayoutEvent += new EventHandler(this.applicationControlManager_resetLayoutEvent);
             // One-shot timer: the first call comes after 30000 ms, and a period of -1 means it
             // never repeats. The callback runs on a thread-pool thread, not the UI thread.
-            this.m_updatecheckTimer = new Timer(this.checkForUpdates, null, 30000, -1);
+            this.m_updatecheckTimer = new Timer(this.checkForUpdates, null, 30000, Timeout.Infinite);
         }
 
         /// <summary>
@@ -798,11 +797,11 @@ namespace IXRIRIO.View4 {
             // "...".
             if (((CProgramm.database.currentMainTable.address != null) 
                         && CTV4ApplicationControlManager.applicationControlManager.communicationManager.hasAddressingDialog)) {
-                this.m_ctrlAddressingMenuItem.Visibility = VisibilityState.Visible;
+                this.m_ctrlAddressingMenuItem.Visibility = Visibility.Visible;
                 this.m_ctrlAddressingMenuItem.Header = (CTV4ApplicationControlManager.applicationControlManager.communicationManager.addressingDialogName + "...");
             }
             else {
-                this.m_ctrlAddressingMenuItem.Visibility = VisibilityState.Collapsed;
+                this.m_ctrlAddressingMenuItem.Visibility = Visibility.Collapsed;
             }
         }
 
@@ -882,14 +881,14 @@ namespace IXRIRIO.View4 {
             // entry exists here because nVisibleEntries > 0 means at least one entry was added to
             // m_DatabaseMenuItems.
             if ((nVisibleEntries > 0)) {
-                this.m_ctrlMENUDeviceMenuSeparator.Visibility = VisibilityState.Visible;
+                this.m_ctrlMENUDeviceMenuSeparator.Visibility = Visibility.Visible;
                 this.m_ctrlDeviceMenuItem.Items.Remove(this.m_ctrlMENUDeviceMenuSeparator);
                 // Remove and insert keeps exactly one copy of the fixed separator, however often
                 // the entries are rebuilt.
                 this.m_ctrlDeviceMenuItem.Items.Insert(this.m_ctrlDeviceMenuItem.Items.IndexOf(this.m_DatabaseMenuItems[0]), this.m_ctrlMENUDeviceMenuSeparator);
             }
             else {
-                this.m_ctrlMENUDeviceMenuSeparator.Visibility = VisibilityState.Collapsed;
+                this.m_ctrlMENUDeviceMenuSeparator.Visibility = Visibility.Collapsed;
             }
         }
 
@@ -1798,7 +1797,7 @@ namespace IXRIRIO.View4 {
 					// Only the visible entry is acted on. Checking it raises Checked, which opens
 					// the window. An entry that is already checked opens the window directly.
 					if ((item.Tag == sender)
-						&& item.Visibility == VisibilityState.Visible) {
+						&& item.Visibility == Visibility.Visible) {
 						if ((item.IsChecked == false)) {
 							item.IsChecked = true;
 						}
@@ -2401,29 +2400,29 @@ namespace IXRIRIO.View4 {
 							ToolBar toolbar = this.findToolbarByName(addOnToolBarItem.toolBarName);
 							addOnToolBarItem.toolBarItem.ClearValue(System.Windows.UIElement.VisibilityProperty);
 							if (this.m_AddOnToolbarsViewMenuItemsDict.ContainsKey(toolbar.Name)) {
-								this.m_AddOnToolbarsViewMenuItemsDict[toolbar.Name].Visibility = VisibilityState.Visible;
+								this.m_AddOnToolbarsViewMenuItemsDict[toolbar.Name].Visibility = Visibility.Visible;
 								if (this.m_AddOnToolbarsViewMenuItemsDict[toolbar.Name].IsChecked) {
-									toolbar.Visibility = VisibilityState.Visible;
+									toolbar.Visibility = Visibility.Visible;
 								}
 							}
 						}
 					}
 					else {
 						foreach (IAddOnToolBarItem addOnToolBarItem in addOn.addOnToolBarItems) {
-							addOnToolBarItem.toolBarItem.Visibility = VisibilityState.Collapsed;
+							addOnToolBarItem.toolBarItem.Visibility = Visibility.Collapsed;
 							ToolBar toolbar = this.findToolbarByName(addOnToolBarItem.toolBarName);
 							bool bHasSomeVisibleItems = false;
 							// The toolbar and its View menu entry are hidden only when no item in
 							// it stays visible.
 							foreach (FrameworkElement toolbarItem in toolbar.Items) {
-								if ((toolbarItem.Visibility == VisibilityState.Visible)) {
+								if ((toolbarItem.Visibility == Visibility.Visible)) {
 									bHasSomeVisibleItems = true;
 									break;
 								}
 							}
 							if (!bHasSomeVisibleItems) {
-								toolbar.Visibility = VisibilityState.Collapsed;
-								this.m_AddOnToolbarsViewMenuItemsDict[toolbar.Name].Visibility = VisibilityState.Collapsed;
+								toolbar.Visibility = Visibility.Collapsed;
+								this.m_AddOnToolbarsViewMenuItemsDict[toolbar.Name].Visibility = Visibility.Collapsed;
 							}
 						}
 					}
@@ -2448,12 +2447,12 @@ namespace IXRIRIO.View4 {
 					}
 					if (this.isAddOnVisible(addOn)) {
 						foreach (IAddOnMenuItem addOnMenuItem in addOn.addOnMenuItems) {
-							addOnMenuItem.menuItem.Visibility = VisibilityState.Visible;
+							addOnMenuItem.menuItem.Visibility = Visibility.Visible;
 						}
 					}
 					else {
 						foreach (IAddOnMenuItem addOnMenuItem in addOn.addOnMenuItems) {
-							addOnMenuItem.menuItem.Visibility = VisibilityState.Collapsed;
+							addOnMenuItem.menuItem.Visibility = Visibility.Collapsed;
 						}
 					}
 				}
@@ -2480,7 +2479,7 @@ namespace IXRIRIO.View4 {
 							// A window is reopened only when its entry was hidden before and the
 							// user had it checked. Visible windows are left as they are.
 							if ((this.m_AddOnWindowsViewMenuItemsDict[addOnWindow.guid].Visibility != Visibility.Visible)) {
-								this.m_AddOnWindowsViewMenuItemsDict[addOnWindow.guid].Visibility = VisibilityState.Visible;
+								this.m_AddOnWindowsViewMenuItemsDict[addOnWindow.guid].Visibility = Visibility.Visible;
 								if (this.m_AddOnWindowsViewMenuItemsDict[addOnWindow.guid].IsChecked) {
 									this.m_AddOnWindowsDict[addOnWindow.guid].Open();
 								}
@@ -2489,7 +2488,7 @@ namespace IXRIRIO.View4 {
 					}
 					else {
 						foreach (IAddOnWindow addOnWindow in addOn.addOnWindows) {
-							this.m_AddOnWindowsViewMenuItemsDict[addOnWindow.guid].Visibility = VisibilityState.Collapsed;
+							this.m_AddOnWindowsViewMenuItemsDict[addOnWindow.guid].Visibility = Visibility.Collapsed;
 							this.m_AddOnWindowsDict[addOnWindow.guid].Close();
 						}
 					}
